@@ -244,7 +244,7 @@ namespace DPME
             // 
             // imageList1
             // 
-            this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+            for (int i = 0; i < 15; i++) this.imageList1.Images.Add(new System.Drawing.Bitmap(16, 16));
             this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
             this.imageList1.Images.SetKeyName(0, "icon-repository.gif");
             this.imageList1.Images.SetKeyName(1, "icon-server.gif");

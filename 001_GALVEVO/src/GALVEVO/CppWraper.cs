@@ -90,7 +90,7 @@ namespace GALVEVO
             {
                 Connect();
             }
-            return ElogLogWrapper(handle, serverity, compID, message.ToCharArray());
+            return ElogLogWrapper(handle, serverity, compID, (message + "\0").ToCharArray());
         }
         /// Used for logging DPM related exceptions
 
@@ -120,7 +120,7 @@ namespace GALVEVO
             // This uses the single-argument overload, so GUI_ERR_EXCEPTION is looked up as an
             // error string ID. Its {0} receives the message and {1} receives the stack trace.
             string message = string.Format(RcmgrGetstring("GUI_ERR_EXCEPTION"), ex.Message, ex.StackTrace);
-            return ElogLogWrapper(handle, elog_serverity_t.ELOG_ERROR, comp_id_t.COMP_SOLTERO, message.ToCharArray());
+            return ElogLogWrapper(handle, elog_serverity_t.ELOG_ERROR, comp_id_t.COMP_SOLTERO, (message + "\0").ToCharArray());
         }
 
         /// ElogSendEmail  
@@ -436,7 +436,7 @@ namespace GALVEVO
                 string jobId = "dorritec_dt.dtmgr";                
 
                 IntPtr pResult = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(int)));
-                IntPtr resultPtr = UtilNpipeClient(jobId.ToCharArray(), taskString.ToCharArray(), pResult);
+                IntPtr resultPtr = UtilNpipeClient((jobId + "\0").ToCharArray(), (taskString + "\0").ToCharArray(), pResult);
 
                 sResponse = Marshal.PtrToStringAuto(resultPtr);
                 result = Marshal.ReadInt32(pResult);
@@ -481,7 +481,7 @@ namespace GALVEVO
 
                 IntPtr pResult = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(int)));
 
-                IntPtr resultPtr = UtilCreateTask(dtcmd.ToCharArray(), taskInfoXml.ToCharArray(), pResult);
+                IntPtr resultPtr = UtilCreateTask((dtcmd + "\0").ToCharArray(), (taskInfoXml + "\0").ToCharArray(), pResult);
 
                 resultCsv = Marshal.PtrToStringAuto(resultPtr);
                 result = Marshal.ReadInt32(pResult);
@@ -514,7 +514,7 @@ namespace GALVEVO
 
                 IntPtr pResult = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(int)));
 
-                IntPtr resultPtr = UtilKillTask(dtcmd.ToCharArray(), taskid.ToCharArray(), pResult);
+                IntPtr resultPtr = UtilKillTask((dtcmd + "\0").ToCharArray(), (taskid + "\0").ToCharArray(), pResult);
 
                 resultCsv = Marshal.PtrToStringAuto(resultPtr);
                 result = Marshal.ReadInt32(pResult);
@@ -543,7 +543,7 @@ namespace GALVEVO
             {
                 IntPtr pResult = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(int)));
 
-                IntPtr resultPtr = UtilResumeTask(taskid.ToCharArray(), pResult);
+                IntPtr resultPtr = UtilResumeTask((taskid + "\0").ToCharArray(), pResult);
 
                 resultCsv = Marshal.PtrToStringAuto(resultPtr);
                 result = Marshal.ReadInt32(pResult);
@@ -567,7 +567,7 @@ namespace GALVEVO
             int nCluster = -2;
             try
             {
-                nCluster = UtilEstimateRAMRequirement(taskInfoXml.ToCharArray(), bShowDlg);
+                nCluster = UtilEstimateRAMRequirement((taskInfoXml + "\0").ToCharArray(), bShowDlg);
             }
             catch(Exception ex)
             {
@@ -711,7 +711,7 @@ namespace GALVEVO
                 IntPtr ptrDPMcHandle = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(IntPtr)));
                 dpmServer = dpm_server_name;
 
-                rc = dpmc_connect(dpm_server_name.ToCharArray(), ptrDPMcHandle);
+                rc = dpmc_connect((dpm_server_name + "\0").ToCharArray(), ptrDPMcHandle);
                 if (rc == ResultCode.DPMC_RC_NO_ERR)
                 {
                     dpmcHandle = Marshal.ReadIntPtr(ptrDPMcHandle);
@@ -874,7 +874,7 @@ namespace GALVEVO
                 if (rc == ResultCode.DPMC_RC_NO_ERR)
                 {
                     typeID = (DpmcDsType)Marshal.ReadInt32(pTypeCode);
-                    typeNname = typeName;
+                    typeNname = typeName.Split('\0')[0];
                 }
             }
             catch (Exception ex)
@@ -1136,7 +1136,7 @@ namespace GALVEVO
                 string dtcmd = Helpers.ExecutablePath + "\\dtprog.exe";
                 // isNoRecovery is passed as is_post_restore, 1 or 0. dtprog.exe from the
                 // executable folder is handed to the native side.
-                rc = dpmc_restore(rootPath.ToCharArray(), taskInfoXml.ToCharArray(), dtcmd.ToCharArray(), isNoRecovery ? 1 : 0);
+                rc = dpmc_restore((rootPath + "\0").ToCharArray(), (taskInfoXml + "\0").ToCharArray(), (dtcmd + "\0").ToCharArray(), isNoRecovery ? 1 : 0);
             }
             catch (Exception ex)
             {

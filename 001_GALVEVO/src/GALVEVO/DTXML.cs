@@ -3,6 +3,7 @@ namespace GALVEVO
     public enum ResultCode
     {
         DPMC_RC_NO_ERR = 0,
+        DPMC_RC_SUCCESS = 0,
         DPMC_RC_NOT_CONNECTED_TOSRVR,
         DPMC_RC_COMM_FAILURE,
         /// <summary>
