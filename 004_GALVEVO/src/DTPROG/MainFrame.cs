@@ -235,6 +235,7 @@ namespace DTPROG
             this.Controls.Add(this.btnSOLTERO);
             this.Controls.Add(this.btnClose);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+            this.KeyPreview = true;
             this.MinimumSize = new System.Drawing.Size(380, 38);
             this.Name = "MainFrame";
             this.Text = "Product Progress Meter";
@@ -513,7 +514,7 @@ namespace DTPROG
             /// Status Label
             /// 
             newItem.status.AutoSize = false;
-            newItem.bar.Anchor = System.Windows.Forms.AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            newItem.status.Anchor = System.Windows.Forms.AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             newItem.status.BackColor = System.Drawing.Color.White;
             newItem.status.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
             // The status label takes the bar's exact place and size. The two are shown one at a
