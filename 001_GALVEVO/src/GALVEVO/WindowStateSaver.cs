@@ -56,6 +56,7 @@ namespace GALVEVO
                     return;
                 }
 
+                parent.StartPosition = FormStartPosition.Manual;
                 parent.Bounds = new Rectangle((int)key.GetValue("Left", parent.Left), (int)key.GetValue("Top", parent.Top),
                                               (int)key.GetValue("Width", parent.Width), (int)key.GetValue("Height", parent.Height));
                 parent.WindowState = (FormWindowState)(int)key.GetValue("WindowState", (int)parent.WindowState);
