@@ -9,7 +9,6 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using Xunit;
 using CommandFileMgr = dpme2::GALVEVO.CommandFileMgr;
 using ConfigFileMgr = dpme2::GALVEVO.ConfigFileMgr;
@@ -233,12 +232,14 @@ namespace Tests
             try
             {
                 MailSettings(((IPEndPoint)listener.LocalEndpoint).Port);
-                Task<string> server = System.Threading.Tasks.Task.Run(() => SmtpListener(listener));
+                string received = null;
+                var server = new Thread(() => received = SmtpListener(listener));
+                server.Start();
                 Assert.Equal(0, CppWraper.SendEmail("Test Mail", "This is for testing SMTP mail setting"));
-                Assert.True(server.Wait(10000));
-                Assert.Contains("RCPT TO:<admin@example.com>", server.Result);
-                Assert.Contains("Subject: Test Mail", server.Result);
-                Assert.Contains("This is for testing SMTP mail setting", server.Result);
+                Assert.True(server.Join(10000));
+                Assert.Contains("RCPT TO:<admin@example.com>", received);
+                Assert.Contains("Subject: Test Mail", received);
+                Assert.Contains("This is for testing SMTP mail setting", received);
             }
             finally { listener.Stop(); }
         }
