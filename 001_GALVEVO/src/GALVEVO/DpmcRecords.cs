@@ -23,32 +23,16 @@ namespace GALVEVO
     /// One data source of a machine, same layout as DpmcRefhandleName.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-    public class DataSourceRefhandleName
+    public class DataSourceRefhandleName : DpmcRefhandleName
     {
-        public int handle;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
-        public string name;
-
-        public override string ToString()
-        {
-            return name;
-        }
     }
 
     /// <summary>
     /// One recovery point of a data source, same layout as DpmcRefhandleName; name is its time.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-    public class VersionRefhandleName
+    public class VersionRefhandleName : DpmcRefhandleName
     {
-        public int handle;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
-        public string name;
-
-        public override string ToString()
-        {
-            return name;
-        }
     }
 
     /// <summary>
