@@ -81,7 +81,8 @@ char *xml_raw(const char *xml, const char *tag, const char **next)
     return NULL;
 }
 
-/* The same with the entities decoded. */
+/* The same with the entities decoded and the surrounding white space (of an empty element
+ * written indented) dropped. */
 char *xml_get(const char *xml, const char *tag, const char **next)
 {
     char *r = xml_raw(xml, tag, next), *o = r;
@@ -97,7 +98,11 @@ char *xml_get(const char *xml, const char *tag, const char **next)
         else { *o++ = *b++; continue; }
         b = semi + 1;
     }
-    if (o) *o = 0;
+    if (o) {
+        while (o > r && strchr(" \t\r\n", o[-1])) o--;
+        *o = 0;
+        memmove(r, r + strspn(r, " \t\r\n"), strlen(r + strspn(r, " \t\r\n")) + 1);
+    }
     return r;
 }
 

@@ -433,7 +433,7 @@ namespace SOLTERO
         }
 
         /// <summary>
-        /// Needs admin rights. On any result other than RSLT_OK a dialog is shown and the form is
+        /// Needs admin rights. On any result other than RSLT_SUCCESS a dialog is shown and the form is
         /// left unchanged. On success it refreshes the licence info, the form and the links.
         /// </summary>
         private void btnRefreshLicense_Click(object sender, EventArgs e)
@@ -447,7 +447,7 @@ namespace SOLTERO
             }
 
             rslt_code_t rslt = (rslt_code_t)CppWraper.MakeActiveKey(contractID);
-            if (rslt != rslt_code_t.RSLT_OK)
+            if (rslt != rslt_code_t.RSLT_SUCCESS)
             {
                 ShowLicenseErrorDlg(rslt);
                 return;
@@ -487,7 +487,7 @@ namespace SOLTERO
         {
             if (textReferenceNum.Text.Length > 0)
             {
-                btnSend.Enabled = false;
+                btnSend.Enabled = true;
             }
             else
             {

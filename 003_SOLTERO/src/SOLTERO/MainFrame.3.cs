@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using DTOEM;
 using GALVEVO;
-using DTLOG;
 
 #endregion
 
@@ -79,6 +78,8 @@ namespace SOLTERO
         // 命令页初始化.
         private void CommandPageInit()
         {
+            // The blank task made by UpdateScriptRootPath takes the page's parameters and pairs.
+            InitCommandParameters();
         }
         #endregion
 
@@ -1007,7 +1008,7 @@ namespace SOLTERO
             // Remove "debug" and "debug_loud" if generate debug log is configured to be "No".
             {
                 // Unless the hidden setting is "yes", both debug levels are removed from the list
-                // for the rest of the session. A stored level below Request is raised to Request
+                // for the rest of the session. A stored level below Info is raised to Info
                 // and written back.
                 display_debug = configFileMgr.GetHiddenSettings(GalvevoConstants.strGenerateDebugLog, "NO");
                 if (String.Compare(display_debug, "yes", true) != 0)
@@ -1024,9 +1025,9 @@ namespace SOLTERO
                         this.cbCommandLogLevel.Items.RemoveAt(i);
                     }
 
-                    if (logLevel < (uint)SeverityId.Request)
+                    if (logLevel < (uint)elog_serverity_t.ELOG_INFO)
                     {
-                        logLevel = (uint)SeverityId.Request;
+                        logLevel = (uint)elog_serverity_t.ELOG_INFO;
                         commandFileMgr.SetParameter("LogLevel", Helpers.GetServerityString(logLevel));
                     }
                 }

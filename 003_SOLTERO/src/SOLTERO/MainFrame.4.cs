@@ -2,9 +2,6 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 
-using DTGeneralGridDataViewer;
-using DTPublicClass;
-
 using GALVEVO;
 using DTOEM;
 

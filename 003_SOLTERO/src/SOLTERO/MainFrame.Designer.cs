@@ -87,7 +87,7 @@ namespace SOLTERO {
         private void GetLicenseInfo()
         {
             licenseStatus = GALVEVO.CppWraper.ValidateKey();
-            if (licenseStatus == GALVEVO.LicStatus.LIC_VALID)
+            if (licenseStatus == GALVEVO.LicStatus.LIC_PASSED)
             {
                 uiExpirationDate = GALVEVO.CppWraper.ExpirationDate();
                 expirationDate = new DateTime(1970, 1, 1);
@@ -117,7 +117,7 @@ namespace SOLTERO {
                     labelLicenseWarning.Visible = true;
                     labelLicenseWarning.Text = GALVEVO.CppWraper.RcmgrGetstring("GUI", "STR_GUI_LICENSE_EXPIRED");
                 }
-                else if (licenseStatus == GALVEVO.LicStatus.LIC_VALID)
+                else if (licenseStatus == GALVEVO.LicStatus.LIC_PASSED)
                 {
                     if (uiExpirationDate == 0)
                     {
@@ -146,7 +146,7 @@ namespace SOLTERO {
 
         private void EnableLink(string stKey)
         {
-            if (licenseStatus == GALVEVO.LicStatus.LIC_VALID)
+            if (licenseStatus == GALVEVO.LicStatus.LIC_PASSED)
             {
                 btnRefreshLicense.Enabled = true;
             }
@@ -1082,6 +1082,354 @@ namespace SOLTERO {
         private delegate void Callback();
 
         #endregion
+
+        #endregion
+
+        #region Windows Form Designer generated code
+
+        /// <summary>
+        /// Builds every control of the six tabs in TabOrder, with the ranges, items and event
+        /// wiring the code relies on. Containers get their design size before their children, so
+        /// anchors hold when the form is resized.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            this.SuspendLayout();
+
+            // Shared parts.
+            this.timerOperation = new Timer(this.components) { Enabled = true };
+            this.timerEvent = new Timer(this.components) { Enabled = true };
+            this.tp = new ToolTip(this.components);
+            this.tipPause = new ToolTip(this.components);
+            this.imageList1 = new ImageList(this.components);
+            // Blank placeholders: the script tree tells folders (4) from scripts (6) by index.
+            for (int i = 0; i < 7; i++)
+                this.imageList1.Images.Add(new Bitmap(16, 16));
+            this.folderBrowserDialog1 = new FolderBrowserDialog();
+            this.openFileDlg = new OpenFileDialog { Filter = "xml files (*.xml)|*.xml|All files (*.*)|*.*" };
+            this.fileBrowserDialog = new OpenFileDialog();
+            this.tsmiNewFolder = new ToolStripMenuItem("Folder");
+            this.tsmiNewScript = new ToolStripMenuItem("Script");
+            this.newToolStripMenuItem = new ToolStripMenuItem("New");
+            this.newToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.tsmiNewFolder, this.tsmiNewScript });
+            this.tsmiRenameFolder = new ToolStripMenuItem("Rename");
+            this.tsmiDeleteFolder = new ToolStripMenuItem("Delete");
+            this.cmsFolder = new ContextMenuStrip(this.components);
+            this.cmsFolder.Items.AddRange(new ToolStripItem[] { this.newToolStripMenuItem, this.tsmiRenameFolder, this.tsmiDeleteFolder });
+            this.tsmiOpen = new ToolStripMenuItem("Open");
+            this.tsmiRename = new ToolStripMenuItem("Rename");
+            this.tsmiDelete = new ToolStripMenuItem("Delete");
+            this.cmsScript = new ContextMenuStrip(this.components);
+            this.cmsScript.Items.AddRange(new ToolStripItem[] { this.tsmiOpen, this.tsmiRename, this.tsmiDelete });
+            this.tssMessage = new ToolStripStatusLabel { IsLink = true, Spring = true, TextAlign = ContentAlignment.MiddleLeft };
+            this.tssMessage_Info = new ToolStripStatusLabel { Text = "F5: Refresh", Visible = false };
+            this.statusStrip1 = new StatusStrip();
+            this.statusStrip1.Items.AddRange(new ToolStripItem[] { this.tssMessage, this.tssMessage_Info });
+            this.tabCommand = new TabPage { Text = "Command", Size = new Size(892, 572) };
+            this.tabOperations = new TabPage { Text = "Operations", Size = new Size(892, 572) };
+            this.tabEvents = new TabPage { Text = "Events", Size = new Size(892, 572) };
+            this.tabSetup = new TabPage { Text = "Setup", Size = new Size(892, 572) };
+            this.tabLicense = new TabPage { Text = "License", Size = new Size(892, 572) };
+            this.tabHelp = new TabPage { Text = "Help", Size = new Size(892, 572) };
+            this.tabControl1 = new TabControl { Dock = DockStyle.Fill, Size = new Size(900, 598) };
+            this.tabControl1.Controls.AddRange(new Control[] { this.tabCommand, this.tabOperations, this.tabEvents, this.tabSetup, this.tabLicense, this.tabHelp });
+
+            // Command tab.
+            this.tsbCommand_Open = new ToolStripButton("Open");
+            this.tsbCommand_New = new ToolStripButton("New");
+            this.tsbCommand_Save = new ToolStripButton("Save");
+            this.tsbCommand_SaveAs = new ToolStripButton("Save As");
+            this.tsbCommand_Execute = new ToolStripButton("Execute");
+            this.tsbCommand_Help = new ToolStripButton("Help");
+            this.toolStrip1 = new ToolStrip();
+            this.toolStrip1.Items.AddRange(new ToolStripItem[] { this.tsbCommand_Open, this.tsbCommand_New, this.tsbCommand_Save, this.tsbCommand_SaveAs, this.tsbCommand_Execute, this.tsbCommand_Help });
+            this.tvScript = new TreeView { Dock = DockStyle.Left, Width = 220, ImageList = this.imageList1, HideSelection = false };
+            this.label1 = new Label { Text = "Operation name:", Location = new Point(10, 25), AutoSize = true };
+            this.textOperationName = new TextBox { Location = new Point(130, 22), Width = 300 };
+            this.label2 = new Label { Text = "Operation type:", Location = new Point(10, 55), AutoSize = true };
+            this.cbOperationType = new ComboBox { Location = new Point(130, 52), Width = 150, DropDownStyle = ComboBoxStyle.DropDownList };
+            this.cbOperationType.Items.Add("BEAM");
+            this.labLogLevel = new Label { Text = "Log level:", Location = new Point(10, 85), AutoSize = true };
+            this.cbCommandLogLevel = new ComboBox { Location = new Point(130, 82), Width = 150, DropDownStyle = ComboBoxStyle.DropDownList };
+            this.cbCommandLogLevel.Items.AddRange(new object[] { "Fatal", "Error", "Warning", "Info", "Debug", "Debug_Loud", "Off" });
+            this.ckbCheckSize = new CheckBox { Text = "Check size", Location = new Point(130, 112), AutoSize = true };
+            this.ckbIncludeADS = new CheckBox { Text = "Include ADS", Location = new Point(260, 112), AutoSize = true };
+            this.ckbRestoreACL = new CheckBox { Text = "Restore ACL", Location = new Point(390, 112), AutoSize = true };
+            this.labLogPath = new Label { Text = "Transaction log:", Location = new Point(10, 145), AutoSize = true };
+            this.textTransactionLogPath = new TextBox { Location = new Point(130, 142), Width = 420 };
+            this.btnTransactionLogPath = new Button { Text = "...", Location = new Point(556, 141), Width = 30 };
+            this.labReplayLog = new Label { Text = "Replay log:", Location = new Point(10, 175), AutoSize = true };
+            this.textReplayLogPath = new TextBox { Location = new Point(130, 172), Width = 420 };
+            this.btnReplayLogPath = new Button { Text = "...", Location = new Point(556, 171), Width = 30 };
+            this.Source = new DataGridViewTextBoxColumn { HeaderText = "Source", Width = 260 };
+            this.SourceBrowser = new DataGridViewButtonColumn { HeaderText = "", Width = 30 };
+            this.Target = new DataGridViewTextBoxColumn { HeaderText = "Target", Width = 260 };
+            this.TargetBrowser = new DataGridViewButtonColumn { HeaderText = "", Width = 30 };
+            this.dgvSourceTargetPaires = new DataGridView { Location = new Point(10, 205), Size = new Size(640, 240), AllowUserToAddRows = false, SelectionMode = DataGridViewSelectionMode.FullRowSelect, Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };
+            this.dgvSourceTargetPaires.Columns.AddRange(new DataGridViewColumn[] { this.Source, this.SourceBrowser, this.Target, this.TargetBrowser });
+            this.btnAdd = new Button { Text = "Add", Location = new Point(10, 455), Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
+            this.btnDelete = new Button { Text = "Delete", Location = new Point(95, 455), Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
+            this.grpScript = new GroupBox { Text = "Script", Dock = DockStyle.Fill, Size = new Size(662, 490) };
+            this.grpScript.Controls.AddRange(new Control[] { this.label1, this.textOperationName, this.label2, this.cbOperationType, this.labLogLevel, this.cbCommandLogLevel, this.ckbCheckSize, this.ckbIncludeADS, this.ckbRestoreACL, this.labLogPath, this.textTransactionLogPath, this.btnTransactionLogPath, this.labReplayLog, this.textReplayLogPath, this.btnReplayLogPath, this.dgvSourceTargetPaires, this.btnAdd, this.btnDelete });
+            this.btnNew = new Button { Text = "New", Location = new Point(10, 17) };
+            this.btnSave = new Button { Text = "Save", Location = new Point(95, 17) };
+            this.btnSaveAs = new Button { Text = "Save As", Location = new Point(180, 17) };
+            this.btnExecute = new Button { Text = "Execute", Location = new Point(265, 17) };
+            this.btnClose = new Button { Text = "Close", Location = new Point(350, 17) };
+            this.groupBox3 = new GroupBox { Dock = DockStyle.Bottom, Height = 50 };
+            this.groupBox3.Controls.AddRange(new Control[] { this.btnNew, this.btnSave, this.btnSaveAs, this.btnExecute, this.btnClose });
+            this.tabCommand.Controls.AddRange(new Control[] { this.grpScript, this.groupBox3, this.tvScript, this.toolStrip1 });
+
+            // Operations tab: the embedded progress bar, Cancel and Resume take columns 6, 7 and 8.
+            this.columnHeader1 = new ColumnHeader { Text = "Task ID", Width = 60 };
+            this.columnHeader2 = new ColumnHeader { Text = "Operation Name", Width = 180 };
+            this.columnHeader3 = new ColumnHeader { Text = "Operation Type", Width = 100 };
+            this.columnHeader4 = new ColumnHeader { Text = "Start Time", Width = 130 };
+            this.columnHeader5 = new ColumnHeader { Text = "End Time", Width = 130 };
+            this.columnHeader6 = new ColumnHeader { Text = "User", Width = 80 };
+            this.columnHeader7 = new ColumnHeader { Text = "Status", Width = 100 };
+            this.columnHeader8 = new ColumnHeader { Text = "Cancel", Width = 60 };
+            this.columnHeader9 = new ColumnHeader { Text = "Resume", Width = 60 };
+            this.lvOperation = new ListViewEx { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, MultiSelect = false, HideSelection = false };
+            this.lvOperation.Columns.AddRange(new ColumnHeader[] { this.columnHeader1, this.columnHeader2, this.columnHeader3, this.columnHeader4, this.columnHeader5, this.columnHeader6, this.columnHeader7, this.columnHeader8, this.columnHeader9 });
+            this.richTextDetail = new RichTextBox { Dock = DockStyle.Fill, ReadOnly = true };
+            this.splitOperationContainer = new SplitContainer { Orientation = Orientation.Horizontal, Location = new Point(3, 3), Size = new Size(886, 540), SplitterDistance = 360, Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };
+            this.splitOperationContainer.Panel1.Controls.Add(this.lvOperation);
+            this.splitOperationContainer.Panel2.Controls.Add(this.richTextDetail);
+            this.ckShowCancelConfirmDlg = new CheckBox { Text = "Ask before cancelling a task", Checked = true, Location = new Point(6, 548), AutoSize = true, Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
+            this.toolStripButton7 = new ToolStripButton();
+            this.toolStrip2 = new ToolStrip { Visible = false };
+            this.toolStrip2.Items.Add(this.toolStripButton7);
+            this.label20 = new Label { Location = new Point(300, 550), AutoSize = true, Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
+            this.tabOperations.Controls.AddRange(new Control[] { this.splitOperationContainer, this.ckShowCancelConfirmDlg, this.toolStrip2, this.label20 });
+
+            // Events tab: the check boxes' hidden item 0 makes "ALL" index 1; "Info" is level 3.
+            this.label4 = new Label { Text = "Task ID:", Location = new Point(10, 22), AutoSize = true };
+            this.cbTaskID = new CheckBoxComboBox { Location = new Point(70, 19), Width = 150 };
+            this.label5 = new Label { Text = "Components:", Location = new Point(240, 22), AutoSize = true };
+            this.cbComponents = new CheckBoxComboBox { Location = new Point(330, 19), Width = 180 };
+            this.cbComponents.Items.AddRange(new object[] { "ALL", "RSLT", "SYST", "UTIL", "ELOG", "NPIPE", "MSDF", "SOLTERO", "DTCMD", "DTEE", "DTXML", "DTMGR", "DTTASK", "DTMON", "DTSDK", "DTIOF", "DTLIC", "DTSRCM" });
+            this.label6 = new Label { Text = "Level:", Location = new Point(530, 22), AutoSize = true };
+            this.cbDebugLevel = new ComboBox { Location = new Point(580, 19), Width = 110, DropDownStyle = ComboBoxStyle.DropDownList };
+            this.cbDebugLevel.Items.AddRange(new object[] { "Fatal", "Error", "Warning", "Info", "Debug", "Debug_Loud" });
+            this.btnApplyFilter = new Button { Text = "Apply", Location = new Point(710, 18) };
+            this.cbFiltering = new CheckBox { Visible = false };
+            this.label30 = new Label { Visible = false };
+            this.groupBox2 = new GroupBox { Text = "Filter", Dock = DockStyle.Top, Height = 52 };
+            this.groupBox2.Controls.AddRange(new Control[] { this.label4, this.cbTaskID, this.label5, this.cbComponents, this.label6, this.cbDebugLevel, this.btnApplyFilter, this.cbFiltering, this.label30 });
+            this.colHTaskID = new ColumnHeader { Text = "Task ID", Width = 60 };
+            this.columnHeader10 = new ColumnHeader { Text = "Component", Width = 90 };
+            this.columnHeader12 = new ColumnHeader { Text = "Level", Width = 70 };
+            this.columnHeader13 = new ColumnHeader { Text = "Enter Time", Width = 130 };
+            this.columnHeader14 = new ColumnHeader { Text = "Message", Width = 500 };
+            this.lvEventList = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, MultiSelect = false, HideSelection = false };
+            this.lvEventList.Columns.AddRange(new ColumnHeader[] { this.colHTaskID, this.columnHeader10, this.columnHeader12, this.columnHeader13, this.columnHeader14 });
+            this.richTextEventDetail = new RichTextBox { Dock = DockStyle.Fill, ReadOnly = true };
+            this.splitEventContainer = new SplitContainer { Orientation = Orientation.Horizontal, Location = new Point(3, 55), Size = new Size(886, 490), SplitterDistance = 320, Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };
+            this.splitEventContainer.Panel1.Controls.Add(this.lvEventList);
+            this.splitEventContainer.Panel2.Controls.Add(this.richTextEventDetail);
+            this.label7 = new Label { Text = "Events:", Location = new Point(6, 550), AutoSize = true, Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
+            this.lblEventNum = new Label { Text = "0", Location = new Point(60, 550), AutoSize = true, Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
+            this.label8 = new Label { Location = new Point(120, 550), AutoSize = true, Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
+            this.tabEvents.Controls.AddRange(new Control[] { this.splitEventContainer, this.groupBox2, this.label7, this.lblEventNum, this.label8 });
+
+            // Setup tab: the ranges hold the defaults (30 s, 300 s, 8 MB, port 465 for SSL, 5 tasks, 10000 pairs, 1024).
+            this.label3 = new Label { Text = "Script root path:", Location = new Point(10, 25), AutoSize = true };
+            this.textScriptRootPath = new TextBox { Location = new Point(170, 22), Width = 200 };
+            this.btnScriptRootBrowser = new Button { Text = "...", Location = new Point(376, 21), Width = 30 };
+            this.label14 = new Label { Text = "Refresh interval (s):", Location = new Point(10, 55), AutoSize = true };
+            this.numFrontInterval = new NumericUpDown { Location = new Point(170, 52), Width = 80, Maximum = 3600, Minimum = 1 };
+            this.label9 = new Label { Text = "Background interval (s):", Location = new Point(10, 85), AutoSize = true };
+            this.numBackInterval = new NumericUpDown { Location = new Point(170, 82), Width = 80, Maximum = 3600, Minimum = 1 };
+            this.groupSOLTERO = new GroupBox { Text = "Product Console", Location = new Point(10, 10), Size = new Size(420, 115) };
+            this.groupSOLTERO.Controls.AddRange(new Control[] { this.label3, this.textScriptRootPath, this.btnScriptRootBrowser, this.label14, this.numFrontInterval, this.label9, this.numBackInterval });
+            this.label13 = new Label { Text = "SMTP server:", Location = new Point(10, 25), AutoSize = true };
+            this.textSMTPServer = new TextBox { Location = new Point(150, 22), Width = 150 };
+            this.label21 = new Label { Text = "Port:", Location = new Point(10, 55), AutoSize = true };
+            this.numSMTPPort = new NumericUpDown { Location = new Point(150, 52), Width = 80, Maximum = 65535, Minimum = 1 };
+            this.ckSSL = new CheckBox { Text = "SSL", Location = new Point(250, 53), AutoSize = true };
+            this.labelEmailID = new Label { Text = "User name:", Location = new Point(10, 85), AutoSize = true };
+            this.textEmailID = new TextBox { Location = new Point(150, 82), Width = 150 };
+            this.labelPassword = new Label { Text = "Password:", Location = new Point(10, 115), AutoSize = true };
+            this.textPassword = new TextBox { Location = new Point(150, 112), Width = 150, PasswordChar = '*' };
+            this.label18 = new Label { Text = "Recipient e-mail:", Location = new Point(10, 145), AutoSize = true };
+            this.textRecipientEmail = new TextBox { Location = new Point(150, 142), Width = 150 };
+            this.btnTest = new Button { Text = "Test", Location = new Point(310, 141) };
+            this.groupBox1 = new GroupBox { Text = "E-mail", Location = new Point(10, 110), Size = new Size(400, 180) };
+            this.groupBox1.Controls.AddRange(new Control[] { this.label13, this.textSMTPServer, this.label21, this.numSMTPPort, this.ckSSL, this.labelEmailID, this.textEmailID, this.labelPassword, this.textPassword, this.label18, this.textRecipientEmail, this.btnTest });
+            this.label10 = new Label { Text = "Event log path:", Location = new Point(10, 25), AutoSize = true };
+            this.textEventLogPath = new TextBox { Location = new Point(170, 22), Width = 200 };
+            this.btnEventLogPath = new Button { Text = "...", Location = new Point(376, 21), Width = 30 };
+            this.label11 = new Label { Text = "Event log size (MB):", Location = new Point(10, 55), AutoSize = true };
+            this.numEvenyLogSize = new NumericUpDown { Location = new Point(170, 52), Width = 80, Maximum = 4096, Minimum = 1 };
+            this.label12 = new Label { Text = "Log level:", Location = new Point(10, 85), AutoSize = true };
+            this.cbLogLevel = new ComboBox { Location = new Point(170, 82), Width = 120, DropDownStyle = ComboBoxStyle.DropDownList };
+            this.cbLogLevel.Items.AddRange(new object[] { "Fatal", "Error", "Warning", "Info", "Debug", "Debug_Loud", "Off" });
+            this.groupEventMonitor = new GroupBox { Text = "Event Monitor", Location = new Point(10, 135), Size = new Size(420, 300) };
+            this.groupEventMonitor.Controls.AddRange(new Control[] { this.label10, this.textEventLogPath, this.btnEventLogPath, this.label11, this.numEvenyLogSize, this.label12, this.cbLogLevel, this.groupBox1 });
+            this.label15 = new Label { Text = "Maximum tasks:", Location = new Point(10, 25), AutoSize = true };
+            this.numMaxTaskNum = new NumericUpDown { Location = new Point(200, 22), Width = 80, Maximum = 100, Minimum = 1 };
+            this.label16 = new Label { Text = "Maximum source/target pairs:", Location = new Point(10, 55), AutoSize = true };
+            this.numMaxSTPairs = new NumericUpDown { Location = new Point(200, 52), Width = 80, Maximum = 100000, Minimum = 1 };
+            this.label17 = new Label { Text = "Maximum path length:", Location = new Point(10, 85), AutoSize = true };
+            this.numMaxPathLength = new NumericUpDown { Location = new Point(200, 82), Width = 80, Maximum = 32767, Minimum = 1 };
+            this.label31 = new Label { Text = "Cache location:", Location = new Point(10, 115), AutoSize = true };
+            this.textCacheLocation = new TextBox { Location = new Point(200, 112), Width = 170 };
+            this.btnCacheLocation = new Button { Text = "...", Location = new Point(376, 111), Width = 30 };
+            this.groupDataTransport = new GroupBox { Text = "Product Data Transport", Location = new Point(440, 10), Size = new Size(420, 145) };
+            this.groupDataTransport.Controls.AddRange(new Control[] { this.label15, this.numMaxTaskNum, this.label16, this.numMaxSTPairs, this.label17, this.numMaxPathLength, this.label31, this.textCacheLocation, this.btnCacheLocation });
+            this.ckAutoCheckSoftware = new CheckBox { Text = "Check for software updates automatically", Location = new Point(450, 170), AutoSize = true };
+            this.ckAutoCheckLicense = new CheckBox { Text = "Check the license automatically", Location = new Point(450, 195), AutoSize = true };
+            this.btnSaveSetup = new Button { Text = "Save", Location = new Point(620, 410) };
+            this.btnReset = new Button { Text = "Reset", Location = new Point(700, 410) };
+            this.btnCancel = new Button { Text = "Cancel", Location = new Point(780, 410) };
+            this.tabSetup.Controls.AddRange(new Control[] { this.groupSOLTERO, this.groupEventMonitor, this.groupDataTransport, this.ckAutoCheckSoftware, this.ckAutoCheckLicense, this.btnSaveSetup, this.btnReset, this.btnCancel });
+
+            // License tab: four key boxes of five characters; longer text is spread by txtSplit_TextChanged.
+            this.label19 = new Label { Text = "License status", Location = new Point(10, 10), AutoSize = true, Font = new Font(this.Font, FontStyle.Bold) };
+            this.labelLicenseWarning = new Label { Location = new Point(10, 35), Size = new Size(840, 40), ForeColor = Color.DarkRed };
+            this.lblExpirationDate = new Label { Location = new Point(10, 35), Size = new Size(840, 40) };
+            this.panelLicenseInformation = new Panel { Dock = DockStyle.Top, Height = 85 };
+            this.panelLicenseInformation.Controls.AddRange(new Control[] { this.label19, this.labelLicenseWarning, this.lblExpirationDate });
+            this.txtSplit1 = new TextBox { Location = new Point(0, 3), Width = 60 };
+            this.label24 = new Label { Text = "-", Location = new Point(62, 6), Width = 10 };
+            this.txtSplit2 = new TextBox { Location = new Point(74, 3), Width = 60 };
+            this.label25 = new Label { Text = "-", Location = new Point(136, 6), Width = 10 };
+            this.txtSplit3 = new TextBox { Location = new Point(148, 3), Width = 60 };
+            this.label26 = new Label { Text = "-", Location = new Point(210, 6), Width = 10 };
+            this.txtSplit4 = new TextBox { Location = new Point(222, 3), Width = 60 };
+            this.pnlSplit = new Panel { Location = new Point(10, 55), Size = new Size(290, 28) };
+            this.pnlSplit.Controls.AddRange(new Control[] { this.txtSplit1, this.label24, this.txtSplit2, this.label25, this.txtSplit3, this.label26, this.txtSplit4 });
+            this.label22 = new Label { Text = "License key", Location = new Point(10, 5), AutoSize = true, Font = new Font(this.Font, FontStyle.Bold) };
+            this.label23 = new Label { Text = "Enter the license key you received, then click Activate.", Location = new Point(10, 30), AutoSize = true };
+            this.btnRefreshLicense = new Button { Text = "Activate", Location = new Point(310, 56) };
+            this.label27 = new Label { Text = "Activating needs administrator rights.", Location = new Point(10, 92), AutoSize = true };
+            this.panelContract = new Panel { Dock = DockStyle.Top, Height = 120 };
+            this.panelContract.Controls.AddRange(new Control[] { this.label22, this.label23, this.pnlSplit, this.btnRefreshLicense, this.label27 });
+            this.label28 = new Label { Text = "Manage your licenses and downloads in your account:", Location = new Point(10, 25), AutoSize = true };
+            this.lklblLogonMyAcct = new LinkLabel { Text = "My account", Location = new Point(10, 50), AutoSize = true };
+            this.btnLogonAcctHelp = new Button { Text = "?", Location = new Point(110, 45), Width = 25 };
+            this.label29 = new Label { Location = new Point(150, 50), AutoSize = true };
+            this.grpWebLink = new GroupBox { Text = "Account", Location = new Point(10, 5), Size = new Size(500, 85) };
+            this.grpWebLink.Controls.AddRange(new Control[] { this.label28, this.lklblLogonMyAcct, this.btnLogonAcctHelp, this.label29 });
+            this.panelWebLink = new Panel { Dock = DockStyle.Top, Height = 100 };
+            this.panelWebLink.Controls.Add(this.grpWebLink);
+            this.tabLicense.Controls.AddRange(new Control[] { this.panelWebLink, this.panelContract, this.panelLicenseInformation });
+
+            // Help tab: Send stays disabled until a reference number is entered.
+            this.linkLabelHelp = new LinkLabel { Text = "User guide", Location = new Point(20, 20), AutoSize = true };
+            this.textBox11 = new TextBox { Text = "Enter the reference number you were given by support, then click Send to send the logs.", Location = new Point(10, 20), Size = new Size(480, 40), Multiline = true, ReadOnly = true, BorderStyle = BorderStyle.None };
+            this.textReferenceNum = new TextBox { Location = new Point(10, 70), Width = 200 };
+            this.btnSend = new Button { Text = "Send", Location = new Point(220, 68), Enabled = false };
+            this.groupBox5 = new GroupBox { Text = "Send logs", Location = new Point(20, 55), Size = new Size(500, 110) };
+            this.groupBox5.Controls.AddRange(new Control[] { this.textBox11, this.textReferenceNum, this.btnSend });
+            this.btnAbout = new Button { Text = "About...", Location = new Point(20, 185) };
+            this.tabHelp.Controls.AddRange(new Control[] { this.linkLabelHelp, this.groupBox5, this.btnAbout });
+
+            // Event wiring.
+            this.Load += new EventHandler(this.MainFrame_Load);
+            this.KeyUp += new KeyEventHandler(this.MainFrame_KeyUp);
+            this.tabControl1.SelectedIndexChanged += new EventHandler(this.tabControl1_SelectedIndexChanged);
+            this.tabControl1.TabIndexChanged += new EventHandler(this.tabControl1_TabIndexChanged);
+            this.tssMessage.Click += new EventHandler(this.tssMessage_Click);
+            this.timerOperation.Tick += new EventHandler(this.timerOperation_Tick);
+            this.timerEvent.Tick += new EventHandler(this.timerEvent_Tick);
+            this.cmsFolder.Opening += new System.ComponentModel.CancelEventHandler(this.cmsFolder_Opening);
+            this.tsmiNewFolder.Click += new EventHandler(this.tsmiNewFolder_Click);
+            this.tsmiNewScript.Click += new EventHandler(this.tsmiNewScript_Click);
+            this.tsmiRenameFolder.Click += new EventHandler(this.Rename_Click);
+            this.tsmiDeleteFolder.Click += new EventHandler(this.tsmiDeleteFolder_Click);
+            this.tsmiOpen.Click += new EventHandler(this.tsmiOpen_Click);
+            this.tsmiRename.Click += new EventHandler(this.Rename_Click);
+            this.tsmiDelete.Click += new EventHandler(this.tsmiDelete_Click);
+            this.tsbCommand_Open.Click += new EventHandler(this.tsbCommand_Open_Click);
+            this.tsbCommand_New.Click += new EventHandler(this.tsbCommand_New_Click);
+            this.tsbCommand_Save.Click += new EventHandler(this.tsbCommand_Save_Click);
+            this.tsbCommand_SaveAs.Click += new EventHandler(this.tsbCommand_SaveAs_Click);
+            this.tsbCommand_Execute.Click += new EventHandler(this.tsbCommand_Execute_Click);
+            this.tvScript.NodeMouseClick += new TreeNodeMouseClickEventHandler(this.tvScript_NodeMouseClick);
+            this.tvScript.AfterLabelEdit += new NodeLabelEditEventHandler(this.tvScript_AfterLabelEdit);
+            this.textOperationName.TextChanged += new EventHandler(this.textOperationName_TextChanged);
+            this.cbOperationType.TextChanged += new EventHandler(this.cbOperationType_TextChanged);
+            this.cbOperationType.SelectedIndexChanged += new EventHandler(this.comboOpType_SelectedIndexChanged);
+            this.cbCommandLogLevel.TextChanged += new EventHandler(this.cbCommandLogLevel_TextChanged);
+            this.ckbCheckSize.CheckedChanged += new EventHandler(this.ckbCheckSize_CheckedChanged);
+            this.ckbIncludeADS.CheckedChanged += new EventHandler(this.ckbIncludeADS_CheckedChanged);
+            this.ckbRestoreACL.CheckedChanged += new EventHandler(this.ckbRestoreACL_CheckedChanged);
+            this.textTransactionLogPath.TextChanged += new EventHandler(this.textTransactionLogPath_TextChanged);
+            this.btnTransactionLogPath.Click += new EventHandler(this.btnTransactionLogPath_Click);
+            this.textReplayLogPath.TextChanged += new EventHandler(this.textReplayLogPath_TextChanged);
+            this.btnReplayLogPath.Click += new EventHandler(this.btnReplayLogPath_Click);
+            this.dgvSourceTargetPaires.CellClick += new DataGridViewCellEventHandler(this.dataGridView1_CellClick);
+            this.dgvSourceTargetPaires.CellValueChanged += new DataGridViewCellEventHandler(this.dgvSourceTargetPaires_CellValueChanged);
+            this.btnAdd.Click += new EventHandler(this.btnAdd_Click);
+            this.btnDelete.Click += new EventHandler(this.btnDelete_Click);
+            this.btnNew.Click += new EventHandler(this.btnNew_Click);
+            this.btnSave.Click += new EventHandler(this.btnSave_Click);
+            this.btnSaveAs.Click += new EventHandler(this.btnSaveAs_Click);
+            this.btnExecute.Click += new EventHandler(this.btnExecute_Click);
+            this.btnClose.Click += new EventHandler(this.btnClose_Click);
+            this.lvOperation.DoubleClick += new EventHandler(this.lvOperation_DoubleClick);
+            this.lvOperation.ItemSelectionChanged += new ListViewItemSelectionChangedEventHandler(this.lvOperation_ItemSelectionChanged);
+            this.lvOperation.ColumnClick += new ColumnClickEventHandler(this.lvOperation_ColumnClick);
+            this.lvOperation.MouseMove += new MouseEventHandler(this.lvOperation_MouseMove);
+            this.cbTaskID.CheckBoxCheckedChanged += new EventHandler(this.cbTaskID_CheckBoxCheckedChanged);
+            this.cbComponents.CheckBoxCheckedChanged += new EventHandler(this.cbComponents_CheckBoxCheckedChanged);
+            this.cbDebugLevel.SelectedIndexChanged += new EventHandler(this.cbDebugLevel_SelectedIndexChanged);
+            this.btnApplyFilter.Click += new EventHandler(this.btnApplyFilter_Click);
+            this.lvEventList.ItemSelectionChanged += new ListViewItemSelectionChangedEventHandler(this.lvEventList_ItemSelectionChanged);
+            this.lvEventList.ColumnClick += new ColumnClickEventHandler(this.lvEventList_ColumnClick);
+            this.textScriptRootPath.TextChanged += new EventHandler(this.textScriptRootPath_TextChanged);
+            this.btnScriptRootBrowser.Click += new EventHandler(this.btnScriptRootBrowser_Click);
+            this.numFrontInterval.ValueChanged += new EventHandler(this.numFrontInterval_ValueChanged);
+            this.numBackInterval.ValueChanged += new EventHandler(this.numBackInterval_ValueChanged);
+            this.textEventLogPath.TextChanged += new EventHandler(this.textEventLogPath_TextChanged);
+            this.btnEventLogPath.Click += new EventHandler(this.btnEventLogPath_Click);
+            this.numEvenyLogSize.ValueChanged += new EventHandler(this.numEvenyLogSize_ValueChanged);
+            this.cbLogLevel.TextChanged += new EventHandler(this.cbLogLevel_TextChanged);
+            this.textSMTPServer.TextChanged += new EventHandler(this.textSMTPServer_TextChanged);
+            this.numSMTPPort.ValueChanged += new EventHandler(this.numSMTPPort_ValueChanged);
+            this.ckSSL.CheckedChanged += new EventHandler(this.ckSSL_CheckedChanged);
+            this.textEmailID.TextChanged += new EventHandler(this.textEmailID_TextChanged);
+            this.textPassword.TextChanged += new EventHandler(this.textPassword_TextChanged);
+            this.textRecipientEmail.TextChanged += new EventHandler(this.textEmail_TextChanged);
+            this.btnTest.Click += new EventHandler(this.btnTest_Click);
+            this.numMaxTaskNum.ValueChanged += new EventHandler(this.numMaxTaskNum_ValueChanged);
+            this.numMaxSTPairs.ValueChanged += new EventHandler(this.numMaxSTPairs_ValueChanged);
+            this.numMaxPathLength.ValueChanged += new EventHandler(this.numMaxPathLength_ValueChanged);
+            this.btnCacheLocation.Click += new EventHandler(this.btnCacheLocation_Click);
+            this.ckAutoCheckSoftware.CheckedChanged += new EventHandler(this.ckAutoCheckSoftware_CheckedChanged);
+            this.ckAutoCheckLicense.CheckedChanged += new EventHandler(this.ckAutoCheckLicense_CheckedChanged);
+            this.btnSaveSetup.Click += new EventHandler(this.btnSaveSetup_Click);
+            this.btnReset.Click += new EventHandler(this.btnReset_Click);
+            this.btnCancel.Click += new EventHandler(this.btnCancel_Click);
+            this.txtSplit1.TextChanged += new EventHandler(this.txtSplit_TextChanged);
+            this.txtSplit2.TextChanged += new EventHandler(this.txtSplit_TextChanged);
+            this.txtSplit3.TextChanged += new EventHandler(this.txtSplit_TextChanged);
+            this.txtSplit4.TextChanged += new EventHandler(this.txtSplit_TextChanged);
+            this.txtSplit1.KeyUp += new KeyEventHandler(this.txtSplit1_KeyUp);
+            this.txtSplit2.KeyUp += new KeyEventHandler(this.txtSplit2_KeyUp);
+            this.txtSplit3.KeyUp += new KeyEventHandler(this.txtSplit3_KeyUp);
+            this.txtSplit4.KeyUp += new KeyEventHandler(this.txtSplit4_KeyUp);
+            this.btnRefreshLicense.Click += new EventHandler(this.btnRefreshLicense_Click);
+            this.lklblLogonMyAcct.LinkClicked += new LinkLabelLinkClickedEventHandler(this.lklblLogonMyAcct_LinkClicked);
+            this.btnLogonAcctHelp.Click += new EventHandler(this.btnLogonAcctHelp_Click);
+            this.linkLabelHelp.LinkClicked += new LinkLabelLinkClickedEventHandler(this.linkLabelHelp_LinkClicked);
+            this.textReferenceNum.TextChanged += new EventHandler(this.textReferenceNum_TextChanged);
+            this.btnSend.Click += new EventHandler(this.btnSend_Click);
+            this.btnAbout.Click += new EventHandler(this.btnAbout_Click);
+
+            // Form.
+            this.ClientSize = new Size(900, 620);
+            this.Controls.Add(this.tabControl1);
+            this.Controls.Add(this.statusStrip1);
+            this.KeyPreview = true;
+            this.StartPosition = FormStartPosition.CenterScreen;
+            this.Text = "Product Console";
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
 
         #endregion
     }

@@ -67,12 +67,6 @@ namespace SOLTERO
 
     #region CommandPage
 
-    class Parameters
-    {
-      public string ScriptRootPath;
-      public string EventLogPath;
-    }
-
     Parameters defaultData = new Parameters();
     Parameters backupData = new Parameters();
 
@@ -84,12 +78,6 @@ namespace SOLTERO
     string selectedNodePath = "";
 
     private string lastSelectedPath = "";
-
-    class FileInfo
-    {
-      public string Path;
-      public TreeNode Node;
-    }
 
     List<FileInfo> scriptPathes = new List<FileInfo>();
 
@@ -373,6 +361,9 @@ namespace SOLTERO
           // argument makes Convert.ToInt32 throw here, inside Form.Load. Only the first such
           // argument is used, because the loop breaks after it.
           int page = Convert.ToInt32(arg);
+          // The index counts the tabs in TabOrder, so it moves down by one when the Command tab
+          // has been removed (1 still opens Operations).
+          if (page > 0 && !this.tabControl1.Controls.Contains(this.tabCommand)) page--;
           // A negative index passes this check and reaches SelectTab, which throws for values
           // below zero; only indexes at or above TabCount are skipped.
           if (page < this.tabControl1.TabCount)
@@ -492,7 +483,7 @@ namespace SOLTERO
     /// </summary>
     private void UpdateRetrieveDataInterval()
     {
-      if (this.tabControl1.SelectedIndex != 1)
+      if (this.tabControl1.SelectedTab != this.tabOperations)
       {
         // An interval of 0 seconds makes the Timer.Interval setter throw, so both configured
         // intervals must be at least 1.
@@ -503,7 +494,7 @@ namespace SOLTERO
         timerOperation_Tick(null, null);
         timerOperation.Interval = solteroConfig.frontInterval * 1000;
       }
-      if (this.tabControl1.SelectedIndex != 2)
+      if (this.tabControl1.SelectedTab != this.tabEvents)
       {
         timerEvent.Interval = solteroConfig.backInterval * 1000;
       }
@@ -519,8 +510,8 @@ namespace SOLTERO
       }
 
 
-      if (this.tabControl1.SelectedIndex == (int)PageIndex.OperationPage
-        || this.tabControl1.SelectedIndex == (int)PageIndex.EventsPage)
+      if (this.tabControl1.SelectedTab == this.tabOperations
+        || this.tabControl1.SelectedTab == this.tabEvents)
       {
         this.tssMessage_Info.Visible = true;
       }
@@ -544,7 +535,7 @@ namespace SOLTERO
           this.tssMessage.Text = CppWraper.RcmgrGetstring("GUI", "STR_GUI_LICENSE_EXPIRED_BAR");
           this.tssMessage.Tag = StatusbarMessageType.SBMT_LICENSE_EXPIRED;
           break;
-        case LicStatus.LIC_OK:
+        case LicStatus.LIC_PASSED:
           {
             uint expDate = CppWraper.ExpirationDate();
             if (expDate == 0)
@@ -555,7 +546,7 @@ namespace SOLTERO
             else
             {
               // A license that is OK with a nonzero expiration keeps the Command tab. Every other
-              // status, including LIC_OK with a zero expiration, falls through to the branch that
+              // status, including LIC_PASSED with a zero expiration, falls through to the branch that
               // removes it.
               bLicFine = false;
               DateTime now = DateTime.Now;
@@ -586,11 +577,12 @@ namespace SOLTERO
           this.tssMessage.Text = CppWraper.RcmgrGetstring("GUI", "STR_GUI_LICENSE_DEPENDS_ON_DBEAMERDPM");
         }
 
-        // With the Command tab removed, every later tab moves down by one. tssMessage_Click
-        // adjusts its license index for that shift, but UpdateRetrieveDataInterval and RefreshData
-        // compare raw indexes.
+        // With the Command tab removed, every later tab moves down by one. tssMessage_Click,
+        // RefreshData and the start tab adjust for that shift.
         if (this.tabControl1.Controls.Contains(this.tabCommand))
         {
+          // Mono shows no page when the selected tab is removed, so the selection moves first.
+          if (this.tabControl1.SelectedTab == this.tabCommand) this.tabControl1.SelectTab(this.tabOperations);
           this.tabControl1.Controls.Remove(this.tabCommand);
         }
       }
@@ -598,8 +590,8 @@ namespace SOLTERO
       {
         if (!this.tabControl1.Controls.Contains(this.tabCommand))
         {
-          // The tabs are rebuilt in their fixed order so that PageIndex values and the hard-coded
-          // indexes (1 for operations, 2 for events, 4 for license) match the tab positions again.
+          // The tabs are rebuilt in their fixed order so that TabOrder values and the hard-coded
+          // license index 4 match the tab positions again.
           // Clearing first avoids adding a tab twice.
           this.tabControl1.Controls.Clear();
           this.tabControl1.Controls.Add(this.tabCommand);
@@ -612,7 +604,7 @@ namespace SOLTERO
         }
       }
 
-      int maxSTPairs = CppWraper.LicenseValueInt((int)LicType.LIC_MAX_STPAIREXT);
+      int maxSTPairs = CppWraper.LicenseValueInt((int)LIC_VALUE_ID.LIC_VALUE_OBJ_COUNT);
       // A value of -1 or 0 from the license leaves the designer maximum in place; only a positive
       // limit caps the pair count.
       if (maxSTPairs != -1)
@@ -623,24 +615,24 @@ namespace SOLTERO
         }
       }
 
-      objectType = (ObjectType)CppWraper.LicenseValueInt((int)LicType.LIC_ALLOWED_OBJECTS);
+      objectType = (ObjectType)CppWraper.LicenseValueInt((int)LIC_VALUE_ID.LIC_VALUE_OBJ_TYPE);
     }
 
     private void RefreshData()
     {
-      switch (tabControl1.SelectedIndex)
+      switch (tabControl1.SelectedIndex + (tabControl1.Controls.Contains(tabCommand) ? 0 : 1))
       {
-        case (int)PageIndex.CommandPage:
+        case (int)TabOrder.TO_COMMAND:
           {
             CommandPageRfresh();
           }
           break;
-        case (int)PageIndex.OperationPage:
+        case (int)TabOrder.TO_OPERATION:
           {
             timerOperation_Tick(null, null);
           }
           break;
-        case (int)PageIndex.EventsPage:
+        case (int)TabOrder.TO_EVENT:
           {
             timerEvent_Tick(null, null);
           }
