@@ -18,6 +18,7 @@
  * connection (files to their mount), so a stale or foreign handle gives DPMC_RC_INVALID_*.
  */
 #define _GNU_SOURCE
+#include "../text.h"
 #include <dirent.h>
 #include <dlfcn.h>
 #include <limits.h>
@@ -83,55 +84,16 @@ static void drop(int h)
 
 /* ---- text ---- */
 
-static uint32_t next_cp(const unsigned char **s)
-{
-    const unsigned char *p = *s;
-    uint32_t c = *p++;
-    int more = c >= 0xF0 ? 3 : c >= 0xE0 ? 2 : c >= 0xC0 ? 1 : 0;
-    if (more) c &= 0x3F >> more;
-    while (more-- && (*p & 0xC0) == 0x80)
-        c = (c << 6) | (*p++ & 0x3F);
-    *s = p;
-    return c;
-}
-
-/* UTF-8 into a UTF-16 buffer of max units, NUL-terminated */
+/* UTF-8 into a UTF-16 buffer of max units, NUL-terminated, cut before a pair that does not fit */
 static void put16(uint16_t *d, const char *s, int max)
 {
-    const unsigned char *p = (const unsigned char *)s;
+    uint16_t *w = utf8_to_u16(s);
     int i = 0;
-    while (*p) {
-        uint32_t c = next_cp(&p);
-        if (c >= 0x10000) {
-            if (i + 2 >= max) break;
-            c -= 0x10000;
-            d[i++] = 0xD800 | (c >> 10);
-            d[i++] = 0xDC00 | (c & 0x3FF);
-        } else {
-            if (i + 1 >= max) break;
-            d[i++] = c;
-        }
-    }
+    while (w[i] && i + 1 < max) i++;
+    if (w[i] && i > 0 && w[i - 1] >= 0xD800 && w[i - 1] < 0xDC00) i--;
+    memcpy(d, w, i * sizeof *d);
     d[i] = 0;
-}
-
-/* NUL-terminated UTF-16 into malloc'd UTF-8 */
-static char *to8(const uint16_t *w)
-{
-    size_t n = 0;
-    while (w && w[n]) n++;
-    char *s = malloc(n * 3 + 1), *d = s;
-    for (size_t i = 0; i < n; i++) {
-        uint32_t c = w[i];
-        if (c >= 0xD800 && c < 0xDC00 && i + 1 < n)
-            c = 0x10000 + ((c - 0xD800) << 10) + (w[++i] - 0xDC00);
-        if (c < 0x80) *d++ = c;
-        else if (c < 0x800) { *d++ = 0xC0 | c >> 6; *d++ = 0x80 | (c & 0x3F); }
-        else if (c < 0x10000) { *d++ = 0xE0 | c >> 12; *d++ = 0x80 | (c >> 6 & 0x3F); *d++ = 0x80 | (c & 0x3F); }
-        else { *d++ = 0xF0 | c >> 18; *d++ = 0x80 | (c >> 12 & 0x3F); *d++ = 0x80 | (c >> 6 & 0x3F); *d++ = 0x80 | (c & 0x3F); }
-    }
-    *d = 0;
-    return s;
+    free(w);
 }
 
 static char *join(const char *a, const char *sep, const char *b)
@@ -366,7 +328,7 @@ int dpmc_mp_file_open(void *mp, void *parent, const uint16_t *child, void **out)
     obj_t *m = get(hm, K_MOUNT), *pf = parent ? get((intptr_t)parent, K_FILE) : NULL;
     if (!m) return RC_INVALID_REF_HANDLE;
     if (parent && (!pf || pf->owner != hm)) return RC_INVALID_FILE_HANDLE;
-    char *c = to8(child), *s = c, *rel, *path;
+    char *c = u16_to_utf8(child), *s = c, *rel, *path;
     for (char *q = c; *q; q++) if (*q == '/') *q = '\\';
     while (*s == '\\') s++;
     rel = join(pf ? pf->name : "", "\\", s);
@@ -435,7 +397,7 @@ int dpmc_mp_file_close(void *mp, void *fh)
 int dpmc_restore(const uint16_t *root, const uint16_t *xml, const uint16_t *dtprog, int32_t is_post_restore)
 {
     (void)dtprog; (void)is_post_restore;
-    char *r = to8(root);
+    char *r = u16_to_utf8(root);
     for (char *q = r; *q; q++) if (*q == '\\') *q = '/';
     int ok = is_dir(r);
     free(r);

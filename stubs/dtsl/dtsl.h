@@ -13,9 +13,9 @@ enum { SEV_INFO = 2, SEV_WARNING = 3, SEV_ERROR = 4, NSEV = 7 };
 extern const char *comp_names[NCOMP];
 extern const char *sev_names[NSEV];
 
-/* text */
-char *u16_to_utf8(const uint16_t *s);
-uint16_t *utf8_to_u16(const char *s);
+#include "../text.h"
+
+/* XML */
 char *xml_raw(const char *xml, const char *tag, const char **next);
 char *xml_get(const char *xml, const char *tag, const char **next);
 char *map_path(const char *p);
