@@ -142,6 +142,19 @@ namespace Tests
             }
         }
 
+        /// <summary>Pumps the UI until done holds; false when ms ran out first.</summary>
+        public static bool PumpUntil(Func<bool> done, int ms = 30000)
+        {
+            var sw = System.Diagnostics.Stopwatch.StartNew();
+            while (sw.ElapsedMilliseconds < ms)
+            {
+                Application.DoEvents();
+                if (done()) return true;
+                Thread.Sleep(20);
+            }
+            return false;
+        }
+
         public static IEnumerable<Control> Controls(Control c)
         {
             return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x)));

@@ -66,26 +66,9 @@ namespace Tests
             }
         }
 
-        static T Field<T>(object o, string field)
-        {
-            return (T)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
         ProgressGrup Row(MainFrame form)
         {
-            return Field<List<ProgressGrup>>(form, "list").ToList().FirstOrDefault(g => g.data.operationName == name);
-        }
-
-        static bool PumpUntil(Func<bool> done, int ms = 30000)
-        {
-            var sw = Stopwatch.StartNew();
-            while (sw.ElapsedMilliseconds < ms)
-            {
-                Application.DoEvents();
-                if (done()) return true;
-                Thread.Sleep(20);
-            }
-            return false;
+            return Ui.Get<List<ProgressGrup>>(form, "list").ToList().FirstOrDefault(g => g.data.operationName == name);
         }
 
         static bool Shows(ProgressGrup row, string status)
@@ -100,7 +83,7 @@ namespace Tests
             using (var form = new MainFrame())
             {
                 StartTests.Pump(form);
-                Assert.True(PumpUntil(() => Shows(Row(form), "Success")));
+                Assert.True(Ui.PumpUntil(() => Shows(Row(form), "Success")));
                 Assert.Equal(100, Row(form).data.progress);
                 Assert.True(Row(form).status.Width > 60);
                 form.Close();
@@ -114,18 +97,18 @@ namespace Tests
             using (var form = new MainFrame())
             {
                 StartTests.Pump(form);
-                Field<System.Windows.Forms.Timer>(form, "timer1").Enabled = false;
-                Assert.True(PumpUntil(() => !Field<bool>(form, "lvOperationInProcess")));
+                Ui.Get<System.Windows.Forms.Timer>(form, "timer1").Enabled = false;
+                Assert.True(Ui.PumpUntil(() => !Ui.Get<bool>(form, "lvOperationInProcess")));
                 StartTask(1L << 30);
                 Thread.Sleep(500);
                 Application.DoEvents();
                 Assert.Null(Row(form));
 
                 // F5 on a focused button reaches the form.
-                Button close = Field<Button>(form, "btnClose");
+                Button close = Ui.Get<Button>(form, "btnClose");
                 var m = Message.Create(close.Handle, 0x0101, (IntPtr)Keys.F5, IntPtr.Zero);
                 close.GetType().GetMethod("ProcessKeyMessage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(close, new object[] { m });
-                Assert.True(PumpUntil(() => Row(form) != null));
+                Assert.True(Ui.PumpUntil(() => Row(form) != null));
 
                 int status = 0;
                 dtprog::GALVEVO.CppWraper.KillTask(Row(form).data.taskID.ToString(), ref status);
@@ -140,7 +123,7 @@ namespace Tests
             {
                 StartTests.Pump(form);
                 StartTask(1L << 30);
-                Assert.True(PumpUntil(() => Row(form) != null && Row(form).action.Visible));
+                Assert.True(Ui.PumpUntil(() => Row(form) != null && Row(form).action.Visible));
                 Application.OpenForms.OfType<dtprog::GALVEVO.PauseMessageBox>().ToList().ForEach(f => f.Close());
 
                 // The confirm dialog: "don't ask again", then OK.
@@ -156,8 +139,8 @@ namespace Tests
                 answer.Start();
                 Row(form).action.PerformClick();
 
-                Assert.False(Field<CheckBox>(form, "ckShowCancelConfirmDlg").Checked);
-                Assert.True(PumpUntil(() => Shows(Row(form), "Canceled")));
+                Assert.False(Ui.Get<CheckBox>(form, "ckShowCancelConfirmDlg").Checked);
+                Assert.True(Ui.PumpUntil(() => Shows(Row(form), "Canceled")));
                 form.Close();
             }
             using (var key = Registry.CurrentUser.OpenSubKey(@"Software\Brightwell\dBeamer\DTPROG"))
@@ -167,7 +150,7 @@ namespace Tests
             using (var form = new MainFrame())
             {
                 StartTests.Pump(form);
-                Assert.False(Field<CheckBox>(form, "ckShowCancelConfirmDlg").Checked);
+                Assert.False(Ui.Get<CheckBox>(form, "ckShowCancelConfirmDlg").Checked);
                 form.Close();
             }
         }
@@ -179,12 +162,12 @@ namespace Tests
             {
                 StartTests.Pump(form);
                 StartTask(1L << 30);
-                Assert.True(PumpUntil(() => Shows(Row(form), "Pause") && Row(form).resume.Visible));
-                Assert.True(PumpUntil(() => Application.OpenForms.OfType<dtprog::GALVEVO.PauseMessageBox>().Any()));
+                Assert.True(Ui.PumpUntil(() => Shows(Row(form), "Pause") && Row(form).resume.Visible));
+                Assert.True(Ui.PumpUntil(() => Application.OpenForms.OfType<dtprog::GALVEVO.PauseMessageBox>().Any()));
                 Application.OpenForms.OfType<dtprog::GALVEVO.PauseMessageBox>().First().Close();
 
                 Row(form).resume.PerformClick();
-                Assert.True(PumpUntil(() => Row(form).data.taskStatus == 0, 60000));
+                Assert.True(Ui.PumpUntil(() => Row(form).data.taskStatus == 0, 60000));
                 form.Close();
             }
         }
@@ -199,7 +182,7 @@ namespace Tests
                 using (var form = new MainFrame())
                 {
                     StartTests.Pump(form);
-                    Field<CheckBox>(form, "ckAutoPopup").Checked = false;
+                    Ui.Get<CheckBox>(form, "ckAutoPopup").Checked = false;
                     form.Close();
                     form.CloseMainFrame();
                 }

@@ -87,11 +87,6 @@ namespace Tests
 
         // ---- helpers ----
 
-        static T Get<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
         static object Call(object o, string name, params object[] args)
         {
             MethodInfo m = o.GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Instance)
@@ -111,13 +106,7 @@ namespace Tests
 
         static void PumpUntil(Func<bool> done, int ms = 15000)
         {
-            var sw = Stopwatch.StartNew();
-            while (!done())
-            {
-                Assert.True(sw.ElapsedMilliseconds < ms, "timed out");
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
+            Assert.True(Ui.PumpUntil(done, ms), "timed out");
         }
 
         static MainFrame Start(string tab = "1")
@@ -128,7 +117,7 @@ namespace Tests
             // Load may come with the first messages; its last step names the product.
             PumpUntil(() => !form.Text.StartsWith("Product"));
             Pump(300);
-            PumpUntil(() => !Get<bool>(form, "lvOperationInProcess"));
+            PumpUntil(() => !Ui.Get<bool>(form, "lvOperationInProcess"));
             return form;
         }
 
@@ -178,7 +167,7 @@ namespace Tests
 
         static ListViewItem Row(MainFrame form, uint id)
         {
-            return Get<ListView>(form, "lvOperation").Items.Cast<ListViewItem>().FirstOrDefault(i => i.Text == id.ToString());
+            return Ui.Get<ListView>(form, "lvOperation").Items.Cast<ListViewItem>().FirstOrDefault(i => i.Text == id.ToString());
         }
 
         static bool Refresh(MainFrame form)
@@ -206,11 +195,11 @@ namespace Tests
         {
             using (var form = Start())
             {
-                TabControl tabs = Get<TabControl>(form, "tabControl1");
+                TabControl tabs = Ui.Get<TabControl>(form, "tabControl1");
                 Assert.Equal(5, tabs.TabCount);
-                Assert.DoesNotContain(Get<TabPage>(form, "tabCommand"), tabs.TabPages.Cast<TabPage>());
-                Assert.Same(Get<TabPage>(form, "tabOperations"), tabs.SelectedTab);
-                ToolStripStatusLabel bar = Get<ToolStripStatusLabel>(form, "tssMessage");
+                Assert.DoesNotContain(Ui.Get<TabPage>(form, "tabCommand"), tabs.TabPages.Cast<TabPage>());
+                Assert.Same(Ui.Get<TabPage>(form, "tabOperations"), tabs.SelectedTab);
+                ToolStripStatusLabel bar = Ui.Get<ToolStripStatusLabel>(form, "tssMessage");
                 Assert.Equal(Cpp.RcmgrGetstring("GUI", "STR_GUI_LICENSE_INVALID_BAR"), bar.Text);
                 Assert.Equal("SBMT_LICENSE_INVALID", bar.Tag.ToString());
                 Assert.Equal("dBeamer Console", form.Text);
@@ -222,7 +211,7 @@ namespace Tests
         {
             using (var form = Start("2"))
             {
-                Assert.Same(Get<TabPage>(form, "tabEvents"), Get<TabControl>(form, "tabControl1").SelectedTab);
+                Assert.Same(Ui.Get<TabPage>(form, "tabEvents"), Ui.Get<TabControl>(form, "tabControl1").SelectedTab);
             }
         }
 
@@ -238,9 +227,9 @@ namespace Tests
                 Assert.Equal("ops-list", row.SubItems[1].Text);
                 row.Selected = true;
                 Pump();
-                Assert.Contains("Task ID = " + id, Get<RichTextBox>(form, "richTextDetail").Text);
+                Assert.Contains("Task ID = " + id, Ui.Get<RichTextBox>(form, "richTextDetail").Text);
 
-                ListView lv = Get<ListView>(form, "lvOperation");
+                ListView lv = Ui.Get<ListView>(form, "lvOperation");
                 Call(form, "lvOperation_ColumnClick", lv, new ColumnClickEventArgs(0));
                 Assert.EndsWith("\u25B2", lv.Columns[0].Text);
                 uint[] ids = lv.Items.Cast<ListViewItem>().Select(i => uint.Parse(i.Text)).ToArray();
@@ -261,7 +250,7 @@ namespace Tests
                 // A task made after the start comes in at the top; the paused one keeps its buttons.
                 uint later = NewTask("ops-later", SmallSource(), Path.Combine(Temp, "dst-later.txt"));
                 PumpUntil(() => Refresh(form) && Row(form, later) != null && Status(Row(form, id)) == 3);
-                var lv = Get<soltero::SOLTERO.ListViewEx>(form, "lvOperation");
+                var lv = Ui.Get<soltero::SOLTERO.ListViewEx>(form, "lvOperation");
                 Button resume = (Button)lv.GetEmbeddedControl(8, row.Index);
                 Button cancel = (Button)lv.GetEmbeddedControl(7, row.Index);
                 Assert.NotNull(resume);
@@ -273,7 +262,7 @@ namespace Tests
                 PumpUntil(() => Refresh(form) && Status(row) == 4 && lv.GetEmbeddedControl(8, row.Index) == null);
 
                 // The confirm dialog is kept and answered "don't ask again".
-                CheckBox ask = Get<CheckBox>(form, "ckShowCancelConfirmDlg");
+                CheckBox ask = Ui.Get<CheckBox>(form, "ckShowCancelConfirmDlg");
                 ask.Checked = true;
                 cancel = (Button)lv.GetEmbeddedControl(7, row.Index);
                 List<string> dialogs = Answer(DialogResult.OK, () => cancel.PerformClick(),
@@ -296,10 +285,10 @@ namespace Tests
                 row.Selected = true;
                 Pump();
                 Call(form, "lvOperation_DoubleClick", null, null);
-                PumpUntil(() => !Get<bool>(form, "bEventsInProgrssing") && Get<ListView>(form, "lvEventList").Items.Count > 0);
-                Assert.Same(Get<TabPage>(form, "tabEvents"), Get<TabControl>(form, "tabControl1").SelectedTab);
-                Assert.Equal(id.ToString(), Get<ComboBox>(form, "cbTaskID").Text);
-                Assert.All(Get<ListView>(form, "lvEventList").Items.Cast<ListViewItem>(), i => Assert.Equal(id.ToString(), i.Text));
+                PumpUntil(() => !Ui.Get<bool>(form, "bEventsInProgrssing") && Ui.Get<ListView>(form, "lvEventList").Items.Count > 0);
+                Assert.Same(Ui.Get<TabPage>(form, "tabEvents"), Ui.Get<TabControl>(form, "tabControl1").SelectedTab);
+                Assert.Equal(id.ToString(), Ui.Get<ComboBox>(form, "cbTaskID").Text);
+                Assert.All(Ui.Get<ListView>(form, "lvEventList").Items.Cast<ListViewItem>(), i => Assert.Equal(id.ToString(), i.Text));
             }
         }
 
@@ -311,20 +300,20 @@ namespace Tests
             Thread.Sleep(500);
             using (var form = Start())
             {
-                Get<TabControl>(form, "tabControl1").SelectTab(Get<TabPage>(form, "tabEvents"));
-                var components = Get<soltero::SOLTERO.CheckBoxComboBox>(form, "cbComponents");
+                Ui.Get<TabControl>(form, "tabControl1").SelectTab(Ui.Get<TabPage>(form, "tabEvents"));
+                var components = Ui.Get<soltero::SOLTERO.CheckBoxComboBox>(form, "cbComponents");
                 components.CheckBoxItems.First(i => i.Text == "DTCMD").Checked = true;
                 Assert.False(components.CheckBoxItems[1].Checked);
                 Call(form, "btnApplyFilter_Click", null, null);
-                ListView list = Get<ListView>(form, "lvEventList");
-                PumpUntil(() => !Get<bool>(form, "bEventsInProgrssing") && list.Items.Count > 0);
+                ListView list = Ui.Get<ListView>(form, "lvEventList");
+                PumpUntil(() => !Ui.Get<bool>(form, "bEventsInProgrssing") && list.Items.Count > 0);
                 Assert.All(list.Items.Cast<ListViewItem>(), i => Assert.Equal("DTCMD", i.SubItems[1].Text));
                 Assert.Contains(list.Items.Cast<ListViewItem>(), i => i.Text == id.ToString());
-                Assert.Equal(list.Items.Count.ToString(), Get<Label>(form, "lblEventNum").Text);
+                Assert.Equal(list.Items.Count.ToString(), Ui.Get<Label>(form, "lblEventNum").Text);
 
                 list.Items[0].Selected = true;
                 Pump();
-                Assert.Contains(Cpp.RcmgrGetstring("GUI", "STR_GUI_COMPONENT_NAME") + " = DTCMD", Get<RichTextBox>(form, "richTextEventDetail").Text);
+                Assert.Contains(Cpp.RcmgrGetstring("GUI", "STR_GUI_COMPONENT_NAME") + " = DTCMD", Ui.Get<RichTextBox>(form, "richTextEventDetail").Text);
                 Call(form, "lvEventList_ColumnClick", list, new ColumnClickEventArgs(0));
                 uint[] ids = list.Items.Cast<ListViewItem>().Select(i => uint.Parse(i.Text)).ToArray();
                 Assert.Equal(ids.OrderBy(i => i), ids);
@@ -336,7 +325,7 @@ namespace Tests
         {
             using (var form = Start())
             {
-                NumericUpDown front = Get<NumericUpDown>(form, "numFrontInterval");
+                NumericUpDown front = Ui.Get<NumericUpDown>(form, "numFrontInterval");
                 front.Value = 12;
                 Call(form, "btnSaveSetup_Click", null, null);
                 Assert.Contains("<FrontInterval>12</FrontInterval>", File.ReadAllText(ConfigPath));
@@ -381,10 +370,10 @@ namespace Tests
             server.Start();
             using (var form = Start())
             {
-                Get<TextBox>(form, "textSMTPServer").Text = "127.0.0.1";
-                Get<NumericUpDown>(form, "numSMTPPort").Value = port;
-                Get<TextBox>(form, "textEmailID").Text = "console@example.org";
-                Get<TextBox>(form, "textRecipientEmail").Text = "admin@example.org";
+                Ui.Get<TextBox>(form, "textSMTPServer").Text = "127.0.0.1";
+                Ui.Get<NumericUpDown>(form, "numSMTPPort").Value = port;
+                Ui.Get<TextBox>(form, "textEmailID").Text = "console@example.org";
+                Ui.Get<TextBox>(form, "textRecipientEmail").Text = "admin@example.org";
                 List<string> dialogs = Answer(DialogResult.OK, () => Call(form, "btnTest_Click", null, null));
                 Assert.Contains(Cpp.RcmgrGetstring("GUI", "STR_GUI_SEND_MAIL_SUCCESS"), Assert.Single(dialogs));
             }
@@ -399,19 +388,19 @@ namespace Tests
         {
             using (var form = Start())
             {
-                TextBox key1 = Get<TextBox>(form, "txtSplit1");
+                TextBox key1 = Ui.Get<TextBox>(form, "txtSplit1");
                 key1.Text = "abcde12345";
                 Assert.Equal("ABCDE", key1.Text);
-                Assert.Equal("12345", Get<TextBox>(form, "txtSplit2").Text);
-                Assert.Equal("ABCDE-12345", Get<string>(form, "contractID"));
+                Assert.Equal("12345", Ui.Get<TextBox>(form, "txtSplit2").Text);
+                Assert.Equal("ABCDE-12345", Ui.Get<string>(form, "contractID"));
 
                 List<string> dialogs = Answer(DialogResult.OK, () => Call(form, "btnRefreshLicense_Click", null, null));
                 Assert.Contains("Cannot activate the license key", Assert.Single(dialogs));
-                TabControl tabs = Get<TabControl>(form, "tabControl1");
+                TabControl tabs = Ui.Get<TabControl>(form, "tabControl1");
                 Assert.Equal(5, tabs.TabCount);
 
                 Call(form, "tssMessage_Click", null, null);
-                Assert.Same(Get<TabPage>(form, "tabLicense"), tabs.SelectedTab);
+                Assert.Same(Ui.Get<TabPage>(form, "tabLicense"), tabs.SelectedTab);
                 dialogs = Answer(DialogResult.OK, () => Call(form, "btnLogonAcctHelp_Click", null, null));
                 Assert.Contains(soltero::DTOEM.OEMConstants.VERS_COMPANYLINK_STR, Assert.Single(dialogs));
             }
@@ -422,14 +411,14 @@ namespace Tests
         {
             using (var form = Start())
             {
-                Button send = Get<Button>(form, "btnSend");
+                Button send = Ui.Get<Button>(form, "btnSend");
                 Assert.False(send.Enabled);
-                Get<TextBox>(form, "textReferenceNum").Text = "REF-7";
+                Ui.Get<TextBox>(form, "textReferenceNum").Text = "REF-7";
                 Assert.True(send.Enabled);
                 List<string> dialogs = Answer(DialogResult.OK, () => Call(form, "btnSend_Click", null, null));
                 Assert.Contains(Cpp.RcmgrGetstring("GUI", "STR_GUI_SEND_HOME_SUCCESS"), Assert.Single(dialogs));
                 Assert.True(File.Exists(Path.Combine(Temp, "home", "REF-7.log")));
-                Get<TextBox>(form, "textReferenceNum").Text = "";
+                Ui.Get<TextBox>(form, "textReferenceNum").Text = "";
                 Assert.False(send.Enabled);
 
                 dialogs = Answer(DialogResult.OK, () => Call(form, "btnAbout_Click", null, null));
@@ -444,18 +433,18 @@ namespace Tests
             using (var form = Start())
             {
                 form.Bounds = bounds;
-                Get<ListView>(form, "lvOperation").Columns[1].Width = 222;
-                Get<ListView>(form, "lvEventList").Columns[4].Width = 333;
-                Get<CheckBox>(form, "ckShowCancelConfirmDlg").Checked = false;
+                Ui.Get<ListView>(form, "lvOperation").Columns[1].Width = 222;
+                Ui.Get<ListView>(form, "lvEventList").Columns[4].Width = 333;
+                Ui.Get<CheckBox>(form, "ckShowCancelConfirmDlg").Checked = false;
                 form.Close();
             }
             using (var form = Start())
             {
                 Assert.Equal(bounds, form.Bounds);
-                Assert.Equal(222, Get<ListView>(form, "lvOperation").Columns[1].Width);
-                Assert.Equal(333, Get<ListView>(form, "lvEventList").Columns[4].Width);
-                Assert.False(Get<CheckBox>(form, "ckShowCancelConfirmDlg").Checked);
-                Get<CheckBox>(form, "ckShowCancelConfirmDlg").Checked = true;
+                Assert.Equal(222, Ui.Get<ListView>(form, "lvOperation").Columns[1].Width);
+                Assert.Equal(333, Ui.Get<ListView>(form, "lvEventList").Columns[4].Width);
+                Assert.False(Ui.Get<CheckBox>(form, "ckShowCancelConfirmDlg").Checked);
+                Ui.Get<CheckBox>(form, "ckShowCancelConfirmDlg").Checked = true;
                 form.Close();
             }
         }
@@ -467,7 +456,7 @@ namespace Tests
         {
             using (var form = Start())
             {
-                DataGridView grid = Get<DataGridView>(form, "dgvSourceTargetPaires");
+                DataGridView grid = Ui.Get<DataGridView>(form, "dgvSourceTargetPaires");
                 Call(form, "btnAdd_Click", null, null);
                 Call(form, "btnAdd_Click", null, null);
                 string src = SmallSource(), dst = Path.Combine(Temp, "dst-command.txt");
@@ -479,12 +468,12 @@ namespace Tests
                 grid.Rows[0].Cells[2].Value = dst;
                 grid.Rows[1].Cells[0].Value = src;
                 grid.Rows[1].Cells[2].Value = dst + "2";
-                Get<NumericUpDown>(form, "numMaxSTPairs").Value = 1;
+                Ui.Get<NumericUpDown>(form, "numMaxSTPairs").Value = 1;
                 Assert.Contains(string.Format(Cpp.RcmgrGetstring("GUI_ERR_ST_COUNT_BIG"), 1), Assert.Single(Answer(DialogResult.OK, () => Call(form, "Execute"))));
 
                 grid.Rows[1].Cells[0].Value = "";
                 grid.Rows[1].Cells[2].Value = "";
-                string xml = Get<soltero::GALVEVO.CommandFileMgr>(form, "commandFileMgr").GetXmlString();
+                string xml = Ui.Get<soltero::GALVEVO.CommandFileMgr>(form, "commandFileMgr").GetXmlString();
                 Assert.Contains("<Source>" + src + "</Source><Target>" + dst + "</Target>", xml);
                 Assert.Contains(Cpp.RcmgrGetstring("GUI", "STR_GUI_COMMAND_SUCCESS"), Assert.Single(Answer(DialogResult.OK, () => Call(form, "Execute"))));
                 PumpUntil(() => File.Exists(dst));
@@ -496,7 +485,7 @@ namespace Tests
         {
             using (var form = Start())
             {
-                TreeView tree = Get<TreeView>(form, "tvScript");
+                TreeView tree = Ui.Get<TreeView>(form, "tvScript");
                 TreeNode root = tree.Nodes[0];
                 typeof(MainFrame).GetField("rightClickedScriptTreeNode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, root);
                 string name = "t" + Process.GetCurrentProcess().Id;
@@ -523,8 +512,8 @@ namespace Tests
         {
             using (var form = Start())
             {
-                var tasks = Get<soltero::SOLTERO.CheckBoxComboBox>(form, "cbTaskID");
-                var components = Get<soltero::SOLTERO.CheckBoxComboBox>(form, "cbComponents");
+                var tasks = Ui.Get<soltero::SOLTERO.CheckBoxComboBox>(form, "cbTaskID");
+                var components = Ui.Get<soltero::SOLTERO.CheckBoxComboBox>(form, "cbComponents");
                 tasks.Items.Add("7");
                 tasks.Items.Add("9");
                 Assert.Equal("ALL", tasks.CheckBoxItems[1].Text);
@@ -535,15 +524,15 @@ namespace Tests
                 Assert.Equal("7, 9", tasks.Text);
                 components.CheckBoxItems.First(i => i.Text == "DTCMD").Checked = true;
                 components.CheckBoxItems.First(i => i.Text == "SOLTERO").Checked = true;
-                Get<ComboBox>(form, "cbDebugLevel").Text = "warning";
+                Ui.Get<ComboBox>(form, "cbDebugLevel").Text = "warning";
                 Call(form, "btnApplyFilter_Click", null, null);
                 Assert.Equal("<filter><taskid>7,9</taskid><component>SOLTERO,DTCMD</component><debugLevel>WARNING</debugLevel></filter>",
-                    Get<string>(form, "eventFilter"));
+                    Ui.Get<string>(form, "eventFilter"));
 
                 components.CheckBoxItems[1].Checked = true;
                 Assert.Equal("ALL", components.Text);
-                Assert.Equal(-1, Get<ComboBox>(form, "cbDebugLevel").FindStringExact("Debug"));
-                PumpUntil(() => !Get<bool>(form, "bEventsInProgrssing"));
+                Assert.Equal(-1, Ui.Get<ComboBox>(form, "cbDebugLevel").FindStringExact("Debug"));
+                PumpUntil(() => !Ui.Get<bool>(form, "bEventsInProgrssing"));
             }
         }
 
@@ -553,38 +542,38 @@ namespace Tests
             uint id = NewTask("tab-rule", SmallSource(), Path.Combine(Temp, "dst-tab.txt"));
             using (var form = Start())
             {
-                TabControl tabs = Get<TabControl>(form, "tabControl1");
-                var timerOperation = Get<System.Windows.Forms.Timer>(form, "timerOperation");
-                var timerEvent = Get<System.Windows.Forms.Timer>(form, "timerEvent");
+                TabControl tabs = Ui.Get<TabControl>(form, "tabControl1");
+                var timerOperation = Ui.Get<System.Windows.Forms.Timer>(form, "timerOperation");
+                var timerEvent = Ui.Get<System.Windows.Forms.Timer>(form, "timerEvent");
                 Assert.Equal(30000, timerOperation.Interval);
                 Assert.Equal(300000, timerEvent.Interval);
 
-                tabs.SelectTab(Get<TabPage>(form, "tabEvents"));
+                tabs.SelectTab(Ui.Get<TabPage>(form, "tabEvents"));
                 Pump();
                 Assert.Equal(300000, timerOperation.Interval);
                 Assert.Equal(30000, timerEvent.Interval);
-                Assert.True(Get<ToolStripStatusLabel>(form, "tssMessage_Info").Visible);
+                Assert.True(Ui.Get<ToolStripStatusLabel>(form, "tssMessage_Info").Visible);
 
                 // F5 on Events refreshes the events after an Apply; on Operations, the tasks.
                 Call(form, "btnApplyFilter_Click", null, null);
-                ListView events = Get<ListView>(form, "lvEventList");
-                PumpUntil(() => Get<bool>(form, "bApplyed") && !Get<bool>(form, "bEventsInProgrssing"));
+                ListView events = Ui.Get<ListView>(form, "lvEventList");
+                PumpUntil(() => Ui.Get<bool>(form, "bApplyed") && !Ui.Get<bool>(form, "bEventsInProgrssing"));
                 int before = events.Items.Count;
                 Cpp.Log(soltero::GALVEVO.elog_serverity_t.ELOG_ERROR, soltero::GALVEVO.comp_id_t.COMP_SOLTERO, "after apply");
                 Call(form, "MainFrame_KeyUp", form, new KeyEventArgs(Keys.F5));
                 PumpUntil(() => events.Items.Count > before);
 
                 // The tab switch itself starts a refresh; F5 comes once that one is done.
-                tabs.SelectTab(Get<TabPage>(form, "tabOperations"));
+                tabs.SelectTab(Ui.Get<TabPage>(form, "tabOperations"));
                 Pump(500);
-                PumpUntil(() => !Get<bool>(form, "lvOperationInProcess"));
+                PumpUntil(() => !Ui.Get<bool>(form, "lvOperationInProcess"));
                 uint later = NewTask("tab-rule-later", SmallSource(), Path.Combine(Temp, "dst-tab2.txt"));
                 Call(form, "MainFrame_KeyUp", form, new KeyEventArgs(Keys.F5));
                 PumpUntil(() => Row(form, later) != null);
 
-                tabs.SelectTab(Get<TabPage>(form, "tabSetup"));
+                tabs.SelectTab(Ui.Get<TabPage>(form, "tabSetup"));
                 Pump();
-                Assert.False(Get<ToolStripStatusLabel>(form, "tssMessage_Info").Visible);
+                Assert.False(Ui.Get<ToolStripStatusLabel>(form, "tssMessage_Info").Visible);
                 Assert.Equal(300000, timerOperation.Interval);
             }
         }
