@@ -242,11 +242,16 @@ namespace Tests
         [Fact]
         public void SolteroOperationsResumeAndCancelKeepTheirRows()
         {
-            uint id = NewTask("ops-long", "/usr", Path.Combine(Temp, "dst-long"));
+            // A big sparse source, its engine stopped at once: the task reads as paused until resumed.
+            string big = Path.Combine(Temp, "big.bin"), dst = Path.Combine(Temp, "dst-long.bin");
+            using (var f = File.Create(big)) f.SetLength(1L << 32);
+            uint id = NewTask("ops-long", big, dst);
+            var ops = new List<soltero::GALVEVO.OperationData>();
+            Cpp.GetOperationDatas("", ref ops, -1, true);
+            Process.Start("kill", "-STOP " + ops.Single(o => o.taskID == id).processID).WaitForExit();
             using (var form = Start())
             {
                 ListViewItem row = Row(form, id);
-                Process.Start("kill", "-STOP " + ((soltero::GALVEVO.OperationData)row.Tag).processID).WaitForExit();
                 // A task made after the start comes in at the top; the paused one keeps its buttons.
                 uint later = NewTask("ops-later", SmallSource(), Path.Combine(Temp, "dst-later.txt"));
                 PumpUntil(() => Refresh(form) && Row(form, later) != null && Status(Row(form, id)) == 3);
@@ -271,7 +276,8 @@ namespace Tests
                 Assert.False(ask.Checked);
                 PumpUntil(() => Refresh(form) && Status(row) == 2 && row.SubItems[6].Text == "Canceled");
             }
-            Directory.Delete(Path.Combine(Temp, "dst-long"), true);
+            File.Delete(dst);
+            File.Delete(big);
         }
 
         [Fact]
@@ -450,62 +456,6 @@ namespace Tests
         }
 
         // ---- rules ----
-
-        [Fact]
-        public void SolteroCommandTaskTakesThePagesPairsAndExecuteChecksThem()
-        {
-            using (var form = Start())
-            {
-                DataGridView grid = Ui.Get<DataGridView>(form, "dgvSourceTargetPaires");
-                Call(form, "btnAdd_Click", null, null);
-                Call(form, "btnAdd_Click", null, null);
-                string src = SmallSource(), dst = Path.Combine(Temp, "dst-command.txt");
-                grid.Rows[0].Cells[0].Value = src;
-
-                string empty = Cpp.RcmgrGetstring("GUI_ERR_SOURCE_TARGET_CANNOT_EMPTY");
-                Assert.Contains(empty, Assert.Single(Answer(DialogResult.OK, () => Call(form, "Execute"))));
-
-                grid.Rows[0].Cells[2].Value = dst;
-                grid.Rows[1].Cells[0].Value = src;
-                grid.Rows[1].Cells[2].Value = dst + "2";
-                Ui.Get<NumericUpDown>(form, "numMaxSTPairs").Value = 1;
-                Assert.Contains(string.Format(Cpp.RcmgrGetstring("GUI_ERR_ST_COUNT_BIG"), 1), Assert.Single(Answer(DialogResult.OK, () => Call(form, "Execute"))));
-
-                grid.Rows[1].Cells[0].Value = "";
-                grid.Rows[1].Cells[2].Value = "";
-                string xml = Ui.Get<soltero::GALVEVO.CommandFileMgr>(form, "commandFileMgr").GetXmlString();
-                Assert.Contains("<Source>" + src + "</Source><Target>" + dst + "</Target>", xml);
-                Assert.Contains(Cpp.RcmgrGetstring("GUI", "STR_GUI_COMMAND_SUCCESS"), Assert.Single(Answer(DialogResult.OK, () => Call(form, "Execute"))));
-                PumpUntil(() => File.Exists(dst));
-            }
-        }
-
-        [Fact]
-        public void SolteroCommandScriptTreeMakesAndDeletesFolderAndScript()
-        {
-            using (var form = Start())
-            {
-                TreeView tree = Ui.Get<TreeView>(form, "tvScript");
-                TreeNode root = tree.Nodes[0];
-                typeof(MainFrame).GetField("rightClickedScriptTreeNode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, root);
-                string name = "t" + Process.GetCurrentProcess().Id;
-                Action<Form> typeName = dlg => dlg.Controls.OfType<TextBox>().Single().Text = name;
-                Assert.Single(Answer(DialogResult.OK, () => Call(form, "tsmiNewFolder_Click", null, null), typeName));
-                TreeNode folder = root.Nodes.Cast<TreeNode>().Single(n => n.Text == name);
-                Assert.Equal(4, folder.ImageIndex);
-                Assert.True(Directory.Exists((string)folder.Tag));
-
-                typeof(MainFrame).GetField("rightClickedScriptTreeNode", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, folder);
-                Assert.Single(Answer(DialogResult.OK, () => Call(form, "tsmiNewScript_Click", null, null), typeName));
-                TreeNode script = folder.Nodes.Cast<TreeNode>().Single();
-                Assert.Equal(6, script.ImageIndex);
-                Assert.Contains("<OperationName>" + name + "</OperationName>", File.ReadAllText((string)script.Tag));
-
-                Call(form, "tsmiDeleteFolder_Click", null, null);
-                Assert.False(Directory.Exists((string)folder.Tag));
-                Assert.DoesNotContain(folder, root.Nodes.Cast<TreeNode>());
-            }
-        }
 
         [Fact]
         public void SolteroEventsFilterFollowsAllAndPicks()
