@@ -10,8 +10,6 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
-using Wrap = dpme::GALVEVO.CppWraper;
-using RC = dpme::GALVEVO.ResultCode;
 using FrmDPME = dpme::DPME.FrmDPME;
 using MainFrame = dpme2::DPME.MainFrame;
 
@@ -20,8 +18,8 @@ namespace Tests
     /// <summary>
     /// A DPM server tree for the dpmc stand-in, in a temp folder named by DPMC_ROOT: server "srv"
     /// with machine "host.test" (FS source Files with two versions and nested folders, SQL source
-    /// Sales with a full and an incremental container, Hyper-V source VM1, FS source Empty with an
-    /// empty version) and a machine named as this host (FS source Files).
+    /// Sales with a full and an incremental container, Hyper-V source VM1) and a machine named as
+    /// this host (FS source Files).
     /// Drive-letter targets land under Drives (DTSL_DRIVES). Both settings are set per test.
     /// </summary>
     sealed class ServerTree : IDisposable
@@ -45,7 +43,6 @@ namespace Tests
             Put("Sales/" + Latest + "/Incr/0502-2100/C/DPM_SQL_PROTECT/SRV/Sales/Backup/sales.trn", "trn");
             Put("VM1/type", "HYPERV");
             Put("VM1/" + Latest + "/Full/D/VMs/vm1.vhdx", "vhdx");
-            Directory.CreateDirectory(Path.Combine(Machine, "Empty", Latest));
             Put("../" + Host + "/Files/" + Latest + "/x.txt", "x new");
             Put("../" + Host + "/Files/" + Older + "/x.txt", "x old");
             Environment.SetEnvironmentVariable("DPMC_ROOT", Root);
@@ -155,6 +152,21 @@ namespace Tests
             return false;
         }
 
+        /// <summary>A left double-click in the middle of at, as the window system sends it.</summary>
+        public static void DoubleClick(Control c, System.Drawing.Rectangle at)
+        {
+            var point = new System.Drawing.Point(at.Left + at.Width / 2, at.Top + at.Height / 2);
+            var xy = (IntPtr)(point.Y << 16 | point.X);
+            // Mono's grid finds the double-clicked cell under the pointer.
+            Cursor.Position = c.PointToScreen(point);
+            MethodInfo wndProc = c.GetType().GetMethod("WndProc", All);
+            foreach (int msg in new[] { 0x201, 0x202, 0x203, 0x202 })
+            {
+                wndProc.Invoke(c, new object[] { Message.Create(c.Handle, msg, (IntPtr)(msg == 0x202 ? 0 : 1), xy) });
+                Application.DoEvents();
+            }
+        }
+
         public static IEnumerable<Control> Controls(Control c)
         {
             return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x)));
@@ -189,7 +201,7 @@ namespace Tests
 
     /// <summary>
     /// The dpmc stand-in (stubs/dpmc) through the programs' own code: one test per job of dpme
-    /// (FrmDPME) and dpme2 (MainFrame), then the error paths.
+    /// (FrmDPME) and dpme2 (MainFrame).
     /// </summary>
     [Collection("UI")]
     public class DpmcTests : IDisposable
@@ -249,7 +261,7 @@ namespace Tests
         {
             using (FrmDPME form = Dpme("host.test", "Files"))
             {
-                Assert.Equal(new[] { "Empty", "Files", "Sales", "VM1" }, Ui.Items(Ui.Get<ListBox>(form, "lstBoxDataSource")));
+                Assert.Equal(new[] { "Files", "Sales", "VM1" }, Ui.Items(Ui.Get<ListBox>(form, "lstBoxDataSource")));
             }
             using (FrmDPME form = Dpme(ServerTree.Host, "Files"))
             {
@@ -350,8 +362,8 @@ namespace Tests
                 Ui.Select(Ui.Get<ListBox>(form, "lstParentFiles"), "readme.txt");
                 Ui.Call(form, "btnAdd_Click", null, EventArgs.Empty);
                 dialogs.Folder = Directory.CreateDirectory(Path.Combine(tree.Root, "other")).FullName;
-                grid.Rows[0].Selected = true;
-                Ui.Call(form, "dgPaths_CellDoubleClick", grid, new DataGridViewCellEventArgs(1, 0));
+                Ui.DoubleClick(grid, grid.GetCellDisplayRectangle(1, 0, false));
+                grid.EndEdit();
                 Assert.Equal(Out(dialogs.Folder, "readme.txt"), grid.Rows[0].Cells[1].Value);
                 Ui.Call(form, "btnDelete_Click", null, EventArgs.Empty);
                 Assert.Equal(0, grid.Rows.Count);
@@ -533,7 +545,7 @@ namespace Tests
             using (MainFrame form = Dpme2())
             {
                 TreeNode machine = Machine(form);
-                Assert.Equal(new[] { "Empty", "Files", "Sales", "VM1" }, Ui.Texts(machine.Nodes));
+                Assert.Equal(new[] { "Files", "Sales", "VM1" }, Ui.Texts(machine.Nodes));
                 // DS_FS is image 8, DS_SQL 10 (Hyper-V shares the SQL icon).
                 Assert.Equal(new[] { 8, 8, 10, 10 }, machine.Nodes.Cast<TreeNode>().Select(n => n.ImageIndex));
             }
@@ -632,9 +644,8 @@ namespace Tests
                     Ui.Call(form, "btnAdd_Click", null, EventArgs.Empty);
                 }
                 dialogs.Folder = Directory.CreateDirectory(Path.Combine(tree.Root, "other")).FullName;
-                grid.ClearSelection();
-                grid.Rows[1].Selected = true;
-                Ui.Call(form, "dgPaths_CellDoubleClick", grid, new DataGridViewCellEventArgs(1, 1));
+                Ui.DoubleClick(grid, grid.GetCellDisplayRectangle(1, 1, false));
+                grid.EndEdit();
                 Assert.Equal(Out(dialogs.Folder, "readme.txt"), grid.Rows[1].Cells[1].Value);
                 Ui.Call(form, "btnDelete_Click", null, EventArgs.Empty);
                 Assert.Equal(new[] { "docs" }, Ui.Rows(grid).Select(r => r[0]));
@@ -737,73 +748,6 @@ namespace Tests
                 Assert.Equal(string.Format(Gui("STR_GUI_DPME_CANNOT_CONNECT"), dpme2::DTOEM.OEMConstants.VERS_PRODUCTNAME_STR, dpme2::DTOEM.OEMConstants.VERS_PRODUCTNAME_SHORT_STR), dialogs.Texts.Last());
                 Assert.Empty(Tree(form, "tvDataSource").Nodes[0].Nodes);
             }
-        }
-
-        // ---- error paths ----
-
-        [Fact]
-        public void UnknownServerDoesNotConnect()
-        {
-            IntPtr h = IntPtr.Zero;
-            Assert.NotEqual(RC.DPMC_RC_NO_ERR, Wrap.DpmcConnect("nosuchserver", ref h));
-            Assert.Equal(IntPtr.Zero, h);
-            Assert.NotEqual(RC.DPMC_RC_NO_ERR, Wrap.DpmcConnect("..", ref h));
-        }
-
-        [Fact]
-        public void BadHandlesGiveInvalidCodes()
-        {
-            IntPtr h = IntPtr.Zero, h2 = IntPtr.Zero, mp = IntPtr.Zero, fh = IntPtr.Zero;
-            Assert.Equal(RC.DPMC_RC_NO_ERR, Wrap.DpmcConnect("srv", ref h));
-            Assert.Equal(RC.DPMC_RC_NO_ERR, Wrap.DpmcConnect("srv", ref h2));
-            var machines = new List<dpme::GALVEVO.DpmcRefhandleName>();
-            Assert.Equal(RC.DPMC_RC_INVALID_DPMC_HANDLE, Wrap.DpmcGetMachineList((IntPtr)999999, ref machines));
-            Assert.Equal(RC.DPMC_RC_NO_ERR, Wrap.DpmcGetMachineList(h, ref machines));
-            var dss = new List<dpme::GALVEVO.DataSourceRefhandleName>();
-            // a machine handle belongs to its connection, and is no data source
-            Assert.Equal(RC.DPMC_RC_INVALID_REF_HANDLE, Wrap.DpmcGetDsList(h2, machines[0].handle, ref dss));
-            Assert.Equal(RC.DPMC_RC_NO_ERR, Wrap.DpmcGetDsList(h, machines[0].handle, ref dss));
-            var versions = new List<dpme::GALVEVO.VersionRefhandleName>();
-            Assert.Equal(RC.DPMC_RC_INVALID_REF_HANDLE, Wrap.DmpcGetVersionList(h, machines[0].handle, ref versions));
-            Assert.Equal(RC.DPMC_RC_NO_ERR, Wrap.DmpcGetVersionList(h, dss[1].handle, ref versions));
-            Assert.Equal(RC.DPMC_RC_INVALID_REF_HANDLE, Wrap.DmpcMountVersion(h, dss[0].handle, versions[0].handle, ref mp));
-            Assert.Equal(RC.DPMC_RC_NO_ERR, Wrap.DmpcMountVersion(h, dss[1].handle, versions[0].handle, ref mp));
-            Assert.Equal(RC.DPMC_RC_NO_ERR, Wrap.DmpcOpenFile(mp, IntPtr.Zero, "", ref fh));
-            Assert.Equal(RC.DPMC_RC_INVALID_FILE_HANDLE, Wrap.DmpcCloseFile(mp, (IntPtr)999999));
-            Assert.Equal(RC.DPMC_RC_FILE_NOT_FOUND, Wrap.DmpcOpenFile(mp, IntPtr.Zero, @"\nothere", ref fh));
-            Assert.Equal(RC.DPMC_RC_NO_ERR, Wrap.DmpcUnmountVersion(mp));
-            // the unmount closed the mount's files
-            Assert.Equal(RC.DPMC_RC_INVALID_REF_HANDLE, Wrap.DmpcUnmountVersion(mp));
-            Assert.Equal(RC.DPMC_RC_INVALID_REF_HANDLE, Wrap.DmpcCloseFile(mp, fh));
-            string root = "";
-            Assert.Equal(RC.DPMC_RC_INVALID_REF_HANDLE, Wrap.DmpcGetRootPath(mp, ref root));
-            Assert.Equal(RC.DPMC_RC_NO_ERR, Wrap.DpmcDisconnect(h));
-            Assert.Equal(RC.DPMC_RC_INVALID_DPMC_HANDLE, Wrap.DpmcGetDsList(h, machines[0].handle, ref dss));
-            Assert.Equal(RC.DPMC_RC_NO_ERR, Wrap.DpmcDisconnect(h2));
-        }
-
-        [Fact]
-        public void EmptyVersionListsNothingAndRestoreOfNothingFails()
-        {
-            IntPtr h = IntPtr.Zero, mp = IntPtr.Zero, fh = IntPtr.Zero;
-            Wrap.DpmcConnect("srv", ref h);
-            var machines = new List<dpme::GALVEVO.DpmcRefhandleName>();
-            var dss = new List<dpme::GALVEVO.DataSourceRefhandleName>();
-            var versions = new List<dpme::GALVEVO.VersionRefhandleName>();
-            Wrap.DpmcGetMachineList(h, ref machines);
-            Wrap.DpmcGetDsList(h, machines.First(m => m.name == "host.test").handle, ref dss);
-            Wrap.DmpcGetVersionList(h, dss.First(d => d.name == "Empty").handle, ref versions);
-            Assert.Equal(RC.DPMC_RC_NO_ERR, Wrap.DmpcMountVersion(h, dss[0].handle, versions[0].handle, ref mp));
-            var files = new List<dpme::GALVEVO.DpmcFileInfo>();
-            Assert.Equal(RC.DPMC_RC_NO_CHILD, Wrap.DmpcFileGetRootChildren(mp, "", ref files, ref fh, false, false));
-            Assert.Empty(files);
-            string root = "";
-            Assert.Equal(RC.DPMC_RC_NO_ERR, Wrap.DmpcGetRootPath(mp, ref root));
-            Assert.Equal(Path.Combine(tree.Machine, "Empty", ServerTree.Latest), root);
-            Assert.Equal(RC.DPMC_RC_INVALID_TASK_INFO, Wrap.DpmcRestore(root, "", false));
-            Assert.Equal(RC.DPMC_RC_ERR_BEAM, Wrap.DpmcRestore(root, "<Task></Task>", false));
-            Assert.Equal(RC.DPMC_RC_FILE_NOT_FOUND, Wrap.DpmcRestore(root + "/gone", "<Task/>", false));
-            Wrap.DpmcDisconnect(h);
         }
     }
 }

@@ -520,6 +520,8 @@ namespace DPME
             // has row index -1 and is ignored.
             if (dgPaths.SelectedRows.Count > 0)
             {
+                // Mono begins an edit on a double-click; its end would write the old target back.
+                dgPaths.EndEdit();
                 fbDialog.SelectedPath = Path.GetDirectoryName((string)dgPaths.SelectedRows[0].Cells[1].Value);
                 DialogResult result = fbDialog.ShowDialog();
                 if (result == DialogResult.OK)

@@ -540,6 +540,8 @@ namespace DPME
             }
             if (dgPaths.SelectedRows.Count > 0)
             {
+                // Mono begins an edit on a double-click; its end would write the old target back.
+                dgPaths.EndEdit();
                 // Only the folder part of the target changes, and the file name is kept.
                 fbDailog.SelectedPath = System.IO.Path.GetDirectoryName((string)dgPaths.SelectedRows[0].Cells[1].Value);
                 DialogResult result = fbDailog.ShowDialog();
