@@ -152,15 +152,15 @@ namespace Tests
             return false;
         }
 
-        /// <summary>A left double-click in the middle of at, as the window system sends it.</summary>
-        public static void DoubleClick(Control c, System.Drawing.Rectangle at)
+        /// <summary>A left click (or double-click) in the middle of at, as the window system sends it.</summary>
+        public static void Click(Control c, System.Drawing.Rectangle at, bool twice = false)
         {
             var point = new System.Drawing.Point(at.Left + at.Width / 2, at.Top + at.Height / 2);
             var xy = (IntPtr)(point.Y << 16 | point.X);
             // Mono's grid finds the double-clicked cell under the pointer.
             Cursor.Position = c.PointToScreen(point);
             MethodInfo wndProc = c.GetType().GetMethod("WndProc", All);
-            foreach (int msg in new[] { 0x201, 0x202, 0x203, 0x202 })
+            foreach (int msg in twice ? new[] { 0x201, 0x202, 0x203, 0x202 } : new[] { 0x201, 0x202 })
             {
                 wndProc.Invoke(c, new object[] { Message.Create(c.Handle, msg, (IntPtr)(msg == 0x202 ? 0 : 1), xy) });
                 Application.DoEvents();
@@ -362,7 +362,7 @@ namespace Tests
                 Ui.Select(Ui.Get<ListBox>(form, "lstParentFiles"), "readme.txt");
                 Ui.Call(form, "btnAdd_Click", null, EventArgs.Empty);
                 dialogs.Folder = Directory.CreateDirectory(Path.Combine(tree.Root, "other")).FullName;
-                Ui.DoubleClick(grid, grid.GetCellDisplayRectangle(1, 0, false));
+                Ui.Click(grid, grid.GetCellDisplayRectangle(1, 0, false), true);
                 grid.EndEdit();
                 Assert.Equal(Out(dialogs.Folder, "readme.txt"), grid.Rows[0].Cells[1].Value);
                 Ui.Call(form, "btnDelete_Click", null, EventArgs.Empty);
@@ -644,7 +644,7 @@ namespace Tests
                     Ui.Call(form, "btnAdd_Click", null, EventArgs.Empty);
                 }
                 dialogs.Folder = Directory.CreateDirectory(Path.Combine(tree.Root, "other")).FullName;
-                Ui.DoubleClick(grid, grid.GetCellDisplayRectangle(1, 1, false));
+                Ui.Click(grid, grid.GetCellDisplayRectangle(1, 1, false), true);
                 grid.EndEdit();
                 Assert.Equal(Out(dialogs.Folder, "readme.txt"), grid.Rows[1].Cells[1].Value);
                 Ui.Call(form, "btnDelete_Click", null, EventArgs.Empty);

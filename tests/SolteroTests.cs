@@ -333,8 +333,15 @@ namespace Tests
             {
                 NumericUpDown front = Ui.Get<NumericUpDown>(form, "numFrontInterval");
                 front.Value = 12;
+                // The log level is picked from the opened list with the mouse.
+                ComboBox level = Ui.Get<ComboBox>(form, "cbLogLevel");
+                level.DroppedDown = true;
+                Control list = Ui.Get<Control>(level, "listbox_ctrl");
+                Ui.Click(list, (System.Drawing.Rectangle)Call(list, "GetItemDisplayRectangle", level.FindStringExact("Warning"), 0));
+                Assert.Equal("Warning", level.Text);
                 Call(form, "btnSaveSetup_Click", null, null);
                 Assert.Contains("<FrontInterval>12</FrontInterval>", File.ReadAllText(ConfigPath));
+                Assert.Contains("<DebugLevel>Warning</DebugLevel>", File.ReadAllText(ConfigPath));
 
                 front.Value = 13;
                 Call(form, "btnCancel_Click", null, null);

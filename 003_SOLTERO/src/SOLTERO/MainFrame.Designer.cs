@@ -1351,9 +1351,12 @@ namespace SOLTERO {
             this.tvScript.NodeMouseClick += new TreeNodeMouseClickEventHandler(this.tvScript_NodeMouseClick);
             this.tvScript.AfterLabelEdit += new NodeLabelEditEventHandler(this.tvScript_AfterLabelEdit);
             this.textOperationName.TextChanged += new EventHandler(this.textOperationName_TextChanged);
+            // A choice from a DropDownList's list raises no TextChanged on Mono: SelectedIndexChanged takes it to the same handler.
             this.cbOperationType.TextChanged += new EventHandler(this.cbOperationType_TextChanged);
+            this.cbOperationType.SelectedIndexChanged += new EventHandler(this.cbOperationType_TextChanged);
             this.cbOperationType.SelectedIndexChanged += new EventHandler(this.comboOpType_SelectedIndexChanged);
             this.cbCommandLogLevel.TextChanged += new EventHandler(this.cbCommandLogLevel_TextChanged);
+            this.cbCommandLogLevel.SelectedIndexChanged += new EventHandler(this.cbCommandLogLevel_TextChanged);
             this.ckbCheckSize.CheckedChanged += new EventHandler(this.ckbCheckSize_CheckedChanged);
             this.ckbIncludeADS.CheckedChanged += new EventHandler(this.ckbIncludeADS_CheckedChanged);
             this.ckbRestoreACL.CheckedChanged += new EventHandler(this.ckbRestoreACL_CheckedChanged);
@@ -1388,6 +1391,7 @@ namespace SOLTERO {
             this.btnEventLogPath.Click += new EventHandler(this.btnEventLogPath_Click);
             this.numEvenyLogSize.ValueChanged += new EventHandler(this.numEvenyLogSize_ValueChanged);
             this.cbLogLevel.TextChanged += new EventHandler(this.cbLogLevel_TextChanged);
+            this.cbLogLevel.SelectedIndexChanged += new EventHandler(this.cbLogLevel_TextChanged);
             this.textSMTPServer.TextChanged += new EventHandler(this.textSMTPServer_TextChanged);
             this.numSMTPPort.ValueChanged += new EventHandler(this.numSMTPPort_ValueChanged);
             this.ckSSL.CheckedChanged += new EventHandler(this.ckSSL_CheckedChanged);
