@@ -252,10 +252,12 @@ namespace Tests
             using (var form = Start())
             {
                 ListViewItem row = Row(form, id);
+                var lv = Ui.Get<soltero::SOLTERO.ListViewEx>(form, "lvOperation");
+                // The first load builds the rows and their buttons on the UI thread.
+                Assert.False(lv.GetEmbeddedControl(7, row.Index).InvokeRequired);
                 // A task made after the start comes in at the top; the paused one keeps its buttons.
                 uint later = NewTask("ops-later", SmallSource(), Path.Combine(Temp, "dst-later.txt"));
                 PumpUntil(() => Refresh(form) && Row(form, later) != null && Status(Row(form, id)) == 3);
-                var lv = Ui.Get<soltero::SOLTERO.ListViewEx>(form, "lvOperation");
                 Button resume = (Button)lv.GetEmbeddedControl(8, row.Index);
                 Button cancel = (Button)lv.GetEmbeddedControl(7, row.Index);
                 Assert.NotNull(resume);

@@ -1328,7 +1328,9 @@ namespace SOLTERO {
             this.tabHelp.Controls.AddRange(new Control[] { this.linkLabelHelp, this.groupBox5, this.btnAbout });
 
             // Event wiring.
-            this.Load += new EventHandler(this.MainFrame_Load);
+            // Mono runs an Invoke made during Load on the calling thread (the window has no handle
+            // yet), so the start-up loads, whose workers Invoke, begin once the form is shown.
+            this.Shown += new EventHandler(this.MainFrame_Load);
             this.KeyUp += new KeyEventHandler(this.MainFrame_KeyUp);
             this.tabControl1.SelectedIndexChanged += new EventHandler(this.tabControl1_SelectedIndexChanged);
             this.tabControl1.TabIndexChanged += new EventHandler(this.tabControl1_TabIndexChanged);
