@@ -547,7 +547,7 @@ namespace Tests
                 TreeNode machine = Machine(form);
                 Assert.Equal(new[] { "Files", "Sales", "VM1" }, Ui.Texts(machine.Nodes));
                 // DS_FS is image 8, DS_SQL 10 (Hyper-V shares the SQL icon).
-                Assert.Equal(new[] { 8, 8, 10, 10 }, machine.Nodes.Cast<TreeNode>().Select(n => n.ImageIndex));
+                Assert.Equal(new[] { 8, 10, 10 }, machine.Nodes.Cast<TreeNode>().Select(n => n.ImageIndex));
             }
         }
 
