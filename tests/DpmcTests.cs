@@ -453,10 +453,10 @@ namespace Tests
         [Fact]
         public void DpmeWrongServerShowsCannotConnect()
         {
-            using (var form = new FrmDPME())
+            using (var form = Dpme())
             using (var dialogs = new Dialogs { Folder = tree.Out })
             {
-                StartTests.Pump(form);
+                Assert.NotEmpty(Ui.Get<ComboBox>(form, "cboProtectedServers").Items);
                 Ui.Get<TextBox>(form, "txtDMPServer").Text = "nosuchserver";
                 Ui.Call(form, "btnConnection_Click", null, EventArgs.Empty);
                 Assert.Contains("cannot be reached", dialogs.Texts.Single());

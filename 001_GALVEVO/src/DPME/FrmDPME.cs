@@ -104,6 +104,8 @@ namespace DPME
             {
                 ClearProtectedServers();
             }
+            CppWraper.DpmcDisconnect(dpmc_handle);
+            dpmc_handle = IntPtr.Zero;
             CppWraper.DpmcConnect(txtDMPServer.Text, ref dpmc_handle);
             // A failed connect leaves the handle at zero.
             if (dpmc_handle == IntPtr.Zero)
