@@ -203,6 +203,8 @@ namespace GALVEVO
             // returned by the previous call. All callers in the process share this one cursor.
             lastRetrieveOperationTime = Marshal.ReadInt32(lastTimePtr);
             getCount = Marshal.ReadInt32(dataCountPtr);
+            Marshal.FreeCoTaskMem(lastTimePtr);
+            Marshal.FreeCoTaskMem(dataCountPtr);
 
             IntPtr item = pointerArray;
             int index = 0;
@@ -212,6 +214,9 @@ namespace GALVEVO
             while (item != IntPtr.Zero && index < getCount)
             {
                 IntPtr tmp = Marshal.ReadIntPtr(item);
+                // The walk moves on before a null entry is passed over.
+                item = item + Marshal.SizeOf(typeof(IntPtr));
+                index++;
                 if (tmp == IntPtr.Zero)
                 {
                     continue;
@@ -222,8 +227,6 @@ namespace GALVEVO
                 Marshal.PtrToStructure(tmp, data);
 
                 list.Add(data);
-                item = item + Marshal.SizeOf(typeof(IntPtr));
-                index++;
             }
 
             // The native array is released only after every record has been copied into managed
@@ -272,12 +275,17 @@ namespace GALVEVO
             // Kept across calls so the next non-refresh call returns only newer events.
             lastRetrieveEventTime = Marshal.ReadInt32(lastTimePtr);
             getCount = Marshal.ReadInt32(dataCountPtr);
+            Marshal.FreeCoTaskMem(lastTimePtr);
+            Marshal.FreeCoTaskMem(dataCountPtr);
 
             IntPtr item = pointerArray;
             int index = 0;
             while (item != IntPtr.Zero && index < getCount)
             {
                 IntPtr tmp = Marshal.ReadIntPtr(item);
+                // The walk moves on before a null entry is passed over.
+                item = item + Marshal.SizeOf(typeof(IntPtr));
+                index++;
                 if (tmp == IntPtr.Zero)
                 {
                     continue;
@@ -286,8 +294,6 @@ namespace GALVEVO
                 Marshal.PtrToStructure(tmp, data);
 
                 list.Add(data);
-                item = item + Marshal.SizeOf(typeof(IntPtr));
-                index++;
             }
 
             // Release happens after copying; the list holds managed copies only.
@@ -399,7 +405,7 @@ namespace GALVEVO
             {
                 return oldString;
             }
-            string[] strArray = oldString.Split(new string[] { "\\n" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] strArray = oldString.Split(new string[] { "\\n" }, StringSplitOptions.None);
             int i = 0;
             for (i = 0; i < strArray.Length - 1; i++)
             {
@@ -440,6 +446,7 @@ namespace GALVEVO
 
                 sResponse = Marshal.PtrToStringAuto(resultPtr);
                 result = Marshal.ReadInt32(pResult);
+                Marshal.FreeCoTaskMem(pResult);
                 // Wide strings from the native side are released with HelperReleaseWstring, not
                 // HelperReleaseString.
                 HelperReleaseWstring(resultPtr);//特殊释放
@@ -485,6 +492,7 @@ namespace GALVEVO
 
                 resultCsv = Marshal.PtrToStringAuto(resultPtr);
                 result = Marshal.ReadInt32(pResult);
+                Marshal.FreeCoTaskMem(pResult);
                 HelperReleaseWstring(resultPtr);//特殊释放
                 
             }
@@ -518,6 +526,7 @@ namespace GALVEVO
 
                 resultCsv = Marshal.PtrToStringAuto(resultPtr);
                 result = Marshal.ReadInt32(pResult);
+                Marshal.FreeCoTaskMem(pResult);
                 HelperReleaseWstring(resultPtr);//特殊释放
             }
             catch (Exception ex)
@@ -547,6 +556,7 @@ namespace GALVEVO
 
                 resultCsv = Marshal.PtrToStringAuto(resultPtr);
                 result = Marshal.ReadInt32(pResult);
+                Marshal.FreeCoTaskMem(pResult);
                 HelperReleaseWstring(resultPtr);//特殊释放
             }
             catch (Exception ex)
@@ -788,6 +798,8 @@ namespace GALVEVO
                     // The native list is freed only after every entry has been copied.
                     dpmc_clean_machine_list(Marshal.ReadIntPtr(pmachines));
                 }
+                Marshal.FreeCoTaskMem(pCount);
+                Marshal.FreeCoTaskMem(pmachines);
             }
             catch (Exception ex)
             {
@@ -836,6 +848,8 @@ namespace GALVEVO
                     }
                     dpmc_clean_ds_list(Marshal.ReadIntPtr(pmachines));
                 }
+                Marshal.FreeCoTaskMem(pCount);
+                Marshal.FreeCoTaskMem(pmachines);
             }
             catch (Exception ex)
             {
@@ -854,7 +868,7 @@ namespace GALVEVO
                                             IntPtr dpmc_h,
                                             int ds_handle,
                                             [In, Out] IntPtr typecode,
-                                            [MarshalAs(UnmanagedType.LPWStr)] string type_name);
+                                            [MarshalAs(UnmanagedType.LPWStr)] System.Text.StringBuilder type_name);
 
         /// <summary>
         /// On success, typeID is read from the Int32 the native side wrote. Both ref outputs keep
@@ -868,14 +882,15 @@ namespace GALVEVO
             {
                 IntPtr pTypeCode = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(IntPtr)));
                 // A 256-character buffer is passed as the type name.
-                string typeName = new string(' ', 256);
+                System.Text.StringBuilder typeName = new System.Text.StringBuilder(256);
 
                 rc = dpmc_get_ds_type(dpmcHandle, dsHandle, pTypeCode, typeName);
                 if (rc == ResultCode.DPMC_RC_NO_ERR)
                 {
                     typeID = (DpmcDsType)Marshal.ReadInt32(pTypeCode);
-                    typeNname = typeName.Split('\0')[0];
+                    typeNname = typeName.ToString();
                 }
+                Marshal.FreeCoTaskMem(pTypeCode);
             }
             catch (Exception ex)
             {
@@ -920,6 +935,7 @@ namespace GALVEVO
 
                     dpmc_clean_version_list(Marshal.ReadIntPtr(pVersionlist));
                 }
+                Marshal.FreeCoTaskMem(pVersionlist);
             }
             catch (Exception ex)
             {
@@ -956,8 +972,8 @@ namespace GALVEVO
                 if (rc == ResultCode.DPMC_RC_NO_ERR)
                 {
                     mp_handle = Marshal.ReadIntPtr(ptrMpHandle);
-                    Marshal.FreeCoTaskMem(ptrMpHandle);
                 }
+                Marshal.FreeCoTaskMem(ptrMpHandle);
             }
             catch (Exception ex)
             {
