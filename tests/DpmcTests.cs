@@ -332,18 +332,26 @@ namespace Tests
         public void DpmeAddPairs()
         {
             using (FrmDPME form = Dpme("host.test", "Files"))
-            using (new Dialogs { Folder = tree.Out })
+            using (var dialogs = new Dialogs { Folder = tree.Out })
             {
                 Ui.Select(Ui.Get<ListBox>(form, "lstParentFiles"), "docs");
                 Ui.Select(Ui.Get<ListBox>(form, "lstChildFiles"), "sub");
                 Ui.Call(form, "btnAdd_Click", null, EventArgs.Empty);
-                Assert.Equal(new[] { new[] { "sub", Out(tree.Out, "sub"), @"\docs\sub" } }, Ui.Rows(Ui.Get<DataGridView>(form, "dgPaths")));
+                // A share keeps its leading \\.
+                dialogs.Folder = @"\\nas\share";
+                Ui.Select(Ui.Get<ListBox>(form, "lstChildFiles"), "a.txt");
+                Ui.Call(form, "btnAdd_Click", null, EventArgs.Empty);
+                Assert.Equal(new[] { new[] { "sub", Out(tree.Out, "sub"), @"\docs\sub" }, new[] { "a.txt", @"\\nas\share\a.txt", @"\docs\a.txt" } }, Ui.Rows(Ui.Get<DataGridView>(form, "dgPaths")));
             }
+            // A version's own file, its name shorter than "Full", makes no pair.
+            tree.Put("Sales/" + ServerTree.Latest + "/log", "log");
             using (FrmDPME form = Dpme("host.test", "Sales"))
             {
                 Ui.Select(Ui.Get<ListBox>(form, "lstParentFiles"), "Full");
                 Ui.Call(form, "btnAdd_Click", null, EventArgs.Empty);
                 Ui.Select(Ui.Get<ListBox>(form, "lstParentFiles"), "Incr");
+                Ui.Call(form, "btnAdd_Click", null, EventArgs.Empty);
+                Ui.Select(Ui.Get<ListBox>(form, "lstParentFiles"), "log");
                 Ui.Call(form, "btnAdd_Click", null, EventArgs.Empty);
                 string trn = @"Incr\0502-2100\C\DPM_SQL_PROTECT\SRV\Sales\Backup\sales.trn";
                 Assert.Equal(new[] {
@@ -604,14 +612,17 @@ namespace Tests
         public void Dpme2AddToRecoveryList()
         {
             using (MainFrame form = Dpme2("Files"))
-            using (new Dialogs { Folder = tree.Out })
+            using (var dialogs = new Dialogs { Folder = tree.Out })
             {
                 Click(form, Tree(form, "tvVersions").Nodes[0]);
                 TreeView items = Tree(form, "tvItems");
                 items.SelectedNode = items.Nodes[1];
                 Click(form, items.Nodes[1]);
                 Ui.Call(form, "btnAdd_Click", null, EventArgs.Empty);
-                Assert.Equal(new[] { new[] { "readme.txt", Out(tree.Out, "readme.txt"), @"\readme.txt" } }, Ui.Rows(Ui.Get<DataGridView>(form, "dgPaths")));
+                dialogs.Folder = @"\\nas\share";
+                items.SelectedNode = items.Nodes[0];
+                Ui.Call(form, "btnAdd_Click", null, EventArgs.Empty);
+                Assert.Equal(new[] { new[] { "readme.txt", Out(tree.Out, "readme.txt"), @"\readme.txt" }, new[] { "docs", @"\\nas\share\docs", @"\docs" } }, Ui.Rows(Ui.Get<DataGridView>(form, "dgPaths")));
             }
             using (MainFrame form = Dpme2Sql("Incr"))
             using (new Dialogs { Folder = tree.Out })

@@ -444,7 +444,7 @@ namespace DPME
                                         // chosen target already ends in a backslash. For example,
                                         // "D:\" + "\db\a.mdf" gives "D:\\db\a.mdf", which becomes
                                         // "D:\db\a.mdf".
-                                        mediaPath = mediaPath.Replace("\\\\", "\\");
+                                        mediaPath = mediaPath.Substring(0, 1) + mediaPath.Substring(1).Replace("\\\\", "\\");
                                         if (_dsType == DpmcDsType.DPMC_DS_TYPE_SQL)
                                         {
                                             // Only files whose destination is rewritten count as
@@ -527,7 +527,7 @@ namespace DPME
                 if (result == DialogResult.OK)
                 {
                     string path = fbDialog.SelectedPath + "\\" + Path.GetFileName((string)dgPaths.SelectedRows[0].Cells[1].Value);
-                    path = path.Replace("\\\\", "\\");
+                    path = path.Substring(0, 1) + path.Substring(1).Replace("\\\\", "\\");
                     dgPaths.SelectedRows[0].Cells[1].Value = path;
                 }
             }
@@ -1209,14 +1209,14 @@ namespace DPME
             if (result == DialogResult.OK)
             {
                 string target = fbDialog.SelectedPath;
-                // Adds a trailing backslash if needed, then collapses doubled ones. For example,
-                // "D:\out" becomes "D:\out\" and the row target is "D:\out\" + name. A cancelled
-                // dialog adds nothing and returns false.
+                // Adds a trailing backslash if needed, then collapses doubled ones past a share's
+                // leading "\\". For example, "D:\out" becomes "D:\out\" and the row target is
+                // "D:\out\" + name. A cancelled dialog adds nothing and returns false.
                 if (target[target.Length - 1] != '\\')
                 {
                     target += "\\";
                 }
-                target = target.Replace("\\\\", "\\");
+                target = target.Substring(0, 1) + target.Substring(1).Replace("\\\\", "\\");
                 string[] row = { selectedFile.name, target + selectedFile.name };
                 int idx = dgPaths.Rows.Add(row);
                 

@@ -266,10 +266,14 @@ namespace DPME
             lstParentFiles = (ListBox)sender;
             string name = ((DpmcFileInfo)lstParentFiles.Items[e.Index]).name;
             e.Graphics.DrawIcon(icon,new Rectangle(e.Bounds.X+5, e.Bounds.Y, 15, 15));
-            e.Graphics.DrawString(name, new Font("Ariel", 8), new SolidBrush(selected ? System.Drawing.SystemColors.HighlightText : System.Drawing.SystemColors.WindowText), e.Bounds.X+30, e.Bounds.Y, strformat);
+            Font font = new Font("Ariel", 8);
+            SolidBrush brush = new SolidBrush(selected ? System.Drawing.SystemColors.HighlightText : System.Drawing.SystemColors.WindowText);
+            e.Graphics.DrawString(name, font, brush, e.Bounds.X+30, e.Bounds.Y, strformat);
             // The extent grows to the widest name plus the 30 px icon offset so the horizontal
             // scrollbar reaches the end. It is reset to 0 whenever the list is cleared.
-            int width = (int)e.Graphics.MeasureString(name, new Font("Ariel", 8)).Width + 30;
+            int width = (int)e.Graphics.MeasureString(name, font).Width + 30;
+            font.Dispose();
+            brush.Dispose();
             if (width > lstParentFiles.HorizontalExtent)
             {
                 lstParentFiles.HorizontalExtent = width;
@@ -386,8 +390,12 @@ namespace DPME
                 }
 
                 e.Graphics.DrawIcon(icon, new Rectangle(e.Bounds.X + 5, e.Bounds.Y, 15, 15));
-                e.Graphics.DrawString(name, new Font("Ariel", 8), new SolidBrush(selected ? System.Drawing.SystemColors.HighlightText : System.Drawing.SystemColors.WindowText), e.Bounds.X + 30, e.Bounds.Y, strformat);
-                int width = (int)e.Graphics.MeasureString(name, new Font("Ariel", 8)).Width + 30;
+                Font font = new Font("Ariel", 8);
+                SolidBrush brush = new SolidBrush(selected ? System.Drawing.SystemColors.HighlightText : System.Drawing.SystemColors.WindowText);
+                e.Graphics.DrawString(name, font, brush, e.Bounds.X + 30, e.Bounds.Y, strformat);
+                int width = (int)e.Graphics.MeasureString(name, font).Width + 30;
+                font.Dispose();
+                brush.Dispose();
                 if (width > lstChildFiles.HorizontalExtent)
                 {
                     lstChildFiles.HorizontalExtent = width;
@@ -460,7 +468,7 @@ namespace DPME
                         // letter. For example "Full\C\Data\a.txt" gives "C:\Data\a.txt", and
                         // "A\B\C\Data\a.txt" gives the same. Names with too few backslashes are
                         // skipped.
-                        if ("Full" == fileInfo.name.Substring(0, 4))
+                        if (fileInfo.name.StartsWith("Full"))
                         {
                             bFull = true;
                         }
@@ -810,7 +818,8 @@ namespace DPME
                 {
                     path = path + "\\";
                 }
-                path = path.Replace("\\\\", "\\");
+                // A share's leading "\\" stays.
+                path = path.Substring(0, 1) + path.Substring(1).Replace("\\\\", "\\");
                 foreach (Object item in selectedItems)
                 {
                     DpmcFileInfo fileInfo = (DpmcFileInfo)item;
@@ -830,6 +839,14 @@ namespace DPME
         {
             // Releases the previous mount before mounting the new version, unless a recovery ran
             // against it. mp_handle is zero whenever nothing is held.
+            // Tag holds the enumeration position of the previous root listing. It is closed with
+            // the mount it belongs to, before that mount is released or replaced; a mount already
+            // released took its position with it.
+            if (null != lstParentFiles.Tag && IntPtr.Zero != mp_handle)
+            {
+                CppWraper.DmpcCloseFile(mp_handle, (IntPtr)lstParentFiles.Tag);
+            }
+            lstParentFiles.Tag = null;
             if (!hasBeam && IntPtr.Zero != mp_handle)
             {
                 CppWraper.DmpcUnmountVersion(mp_handle);
@@ -851,13 +868,7 @@ namespace DPME
                     {
                         lstParentFiles.Items.Add(fileInfo);
                     }
-                    // Tag holds the enumeration position returned by the previous root listing. It
-                    // is closed before being replaced, and child listings of non file-system
-                    // sources continue from it.
-                    if (null != lstParentFiles.Tag)
-                    {
-                        CppWraper.DmpcCloseFile(mp_handle, (IntPtr)lstParentFiles.Tag);
-                    }
+                    // Child listings of non file-system sources continue from this position.
                     lstParentFiles.Tag = pos;
                     grpObject.Text = selectedVersion.name;
                     return true;
@@ -885,6 +896,7 @@ namespace DPME
             object value = iconsInfo[ext];
             if (value != null)
             {
+                extractedIcon.Dispose();
                 extractedIcon = RegisteredFileType.ExtractIconFromFile(value.ToString(), false);
             }
             return extractedIcon;

@@ -164,22 +164,24 @@ namespace GALVEVO
 
         public String SaveAs()
         {
-            SaveFileDialog sfDialog = new SaveFileDialog();
-            sfDialog.InitialDirectory = initialDirectory;
-            sfDialog.Filter = "xml files (*.xml)|*.xml| txt files (*.txt)|*.txt|All files (*.*)|*.*";
-            if (sfDialog.ShowDialog() == DialogResult.OK)
+            using (SaveFileDialog sfDialog = new SaveFileDialog())
             {
-                xmlFileName = sfDialog.FileName;
-                if (xmlFileName.Length == 0)
-                    return "";
+                sfDialog.InitialDirectory = initialDirectory;
+                sfDialog.Filter = "xml files (*.xml)|*.xml| txt files (*.txt)|*.txt|All files (*.*)|*.*";
+                if (sfDialog.ShowDialog() == DialogResult.OK)
+                {
+                    xmlFileName = sfDialog.FileName;
+                    if (xmlFileName.Length == 0)
+                        return "";
 
-                int index = xmlFileName.LastIndexOf("\\");
-                initialDirectory = xmlFileName.Substring(0, index);
-                // Forces the write even when nothing was edited since the last save.
-                Changed = true;
-                return SaveXml(xmlFileName);
+                    int index = xmlFileName.LastIndexOf("\\");
+                    initialDirectory = xmlFileName.Substring(0, index);
+                    // Forces the write even when nothing was edited since the last save.
+                    Changed = true;
+                    return SaveXml(xmlFileName);
+                }
+                return "";
             }
-            return "";
         }
 
         /// <summary>
@@ -201,13 +203,14 @@ namespace GALVEVO
         }
 
         /// <summary>
-        /// Example: c:\jobs\job1.xml gives job1. The extension is cut first, then the folder.
+        /// Example: c:\jobs\job1.xml gives job1. The extension is cut first, then the folder; a dot
+        /// in a folder name is no extension.
         /// </summary>
         private string GetOperationName(String fileName)
         {
             //Get the file name without entire path and .xml parrt.
             int index = fileName.LastIndexOf(".");
-            if (index > -1)
+            if (index > fileName.LastIndexOf(@"\"))
             {
                 fileName = fileName.Substring(0, index);
             }

@@ -100,12 +100,18 @@ namespace GALVEVO
 				}
 
 				XmlTextReader reader = new XmlTextReader(xmlFileName);
-				// With DTDs prohibited and no resolver, a file that has a DOCTYPE fails to load
-				// and ends up in the catch below.
-				reader.DtdProcessing = DtdProcessing.Prohibit;
-				reader.XmlResolver = null;
-				xmlFile.Load(reader);
-				reader.Close();
+				try
+				{
+					// With DTDs prohibited and no resolver, a file that has a DOCTYPE fails to load
+					// and ends up in the catch below, the file closed.
+					reader.DtdProcessing = DtdProcessing.Prohibit;
+					reader.XmlResolver = null;
+					xmlFile.Load(reader);
+				}
+				finally
+				{
+					reader.Close();
+				}
 
 				// Root stays null if the file has no element with the root name. Root-level reads
 				// then return "" and root-level writes do nothing.
