@@ -298,6 +298,27 @@ namespace Tests
                 Assert.Equal(id.ToString(), Ui.Get<ComboBox>(form, "cbTaskID").Text);
                 Assert.All(Ui.Get<ListView>(form, "lvEventList").Items.Cast<ListViewItem>(), i => Assert.Equal(id.ToString(), i.Text));
             }
+            // Among all events, task 1's own rows are picked, not those of task 10.
+            while (id < 10)
+                id = NewTask("ops-events", SmallSource(), Path.Combine(Temp, "dst-events.txt"));
+            Thread.Sleep(500);
+            using (var form = Start())
+            {
+                TabControl tabs = Ui.Get<TabControl>(form, "tabControl1");
+                ListView events = Ui.Get<ListView>(form, "lvEventList");
+                tabs.SelectTab(Ui.Get<TabPage>(form, "tabEvents"));
+                Call(form, "btnApplyFilter_Click", null, null);
+                PumpUntil(() => !Ui.Get<bool>(form, "bEventsInProgrssing") && events.Items.Cast<ListViewItem>().Any(i => i.Text == "10"));
+                // The tab switch starts a refresh of the tasks; the pick comes once it is done.
+                tabs.SelectTab(Ui.Get<TabPage>(form, "tabOperations"));
+                Pump(500);
+                PumpUntil(() => !Ui.Get<bool>(form, "lvOperationInProcess"));
+                Ui.Get<ListView>(form, "lvOperation").SelectedItems.Clear();
+                Row(form, 1).Selected = true;
+                Pump();
+                Call(form, "lvOperation_DoubleClick", null, null);
+                Assert.Equal("1", events.SelectedItems.Cast<ListViewItem>().Single().Text);
+            }
         }
 
         [Fact]
@@ -341,14 +362,21 @@ namespace Tests
                 Control list = Ui.Get<Control>(level, "listbox_ctrl");
                 Ui.Click(list, (System.Drawing.Rectangle)Call(list, "GetItemDisplayRectangle", level.FindStringExact("Warning"), 0));
                 Assert.Equal("Warning", level.Text);
+                NumericUpDown port = Ui.Get<NumericUpDown>(form, "numSMTPPort");
+                port.Value = 2525;
                 Call(form, "btnSaveSetup_Click", null, null);
                 Assert.Contains("<FrontInterval>12</FrontInterval>", File.ReadAllText(ConfigPath));
                 Assert.Contains("<DebugLevel>Warning</DebugLevel>", File.ReadAllText(ConfigPath));
 
+                // SSL on sets its port; Cancel brings back the saved port with SSL off.
                 front.Value = 13;
+                Ui.Get<CheckBox>(form, "ckSSL").Checked = true;
+                Assert.Equal(465, port.Value);
                 Call(form, "btnCancel_Click", null, null);
                 Assert.Equal(12, front.Value);
+                Assert.Equal(2525, port.Value);
                 Assert.Contains("<FrontInterval>12</FrontInterval>", File.ReadAllText(ConfigPath));
+                Assert.Contains("<SMTPPort>2525</SMTPPort>", File.ReadAllText(ConfigPath));
 
                 List<string> dialogs = Answer(DialogResult.Yes, () => Call(form, "btnReset_Click", null, null));
                 Assert.Single(dialogs);

@@ -152,25 +152,27 @@ namespace GALVEVO
         }
         public String SaveAs()
         {
-            SaveFileDialog fileDialog = new SaveFileDialog();
-            fileDialog.InitialDirectory = initialDirectory;
-            fileDialog.Filter = "xml files (*.xml)|*.xml| txt files (*.txt)|*.txt|All files (*.*)|*.*";
-            if (fileDialog.ShowDialog() != DialogResult.OK)
+            using (SaveFileDialog fileDialog = new SaveFileDialog())
             {
-                return "";
-            }
-            xmlFileName = fileDialog.FileName;
-            if (xmlFileName.Length == 0)
-            {
-                return "";
-            }
-            // Keeps the folder of the chosen file, so "D:\Tasks\a.xml" leaves initialDirectory as
-            // "D:\Tasks".
-            int index = xmlFileName.LastIndexOf("\\");
-            initialDirectory = xmlFileName.Substring(0, index);
+                fileDialog.InitialDirectory = initialDirectory;
+                fileDialog.Filter = "xml files (*.xml)|*.xml| txt files (*.txt)|*.txt|All files (*.*)|*.*";
+                if (fileDialog.ShowDialog() != DialogResult.OK)
+                {
+                    return "";
+                }
+                xmlFileName = fileDialog.FileName;
+                if (xmlFileName.Length == 0)
+                {
+                    return "";
+                }
+                // Keeps the folder of the chosen file, so "D:\Tasks\a.xml" leaves initialDirectory as
+                // "D:\Tasks".
+                int index = xmlFileName.LastIndexOf("\\");
+                initialDirectory = xmlFileName.Substring(0, index);
 
-            Changed = true;
-            return SaveXml(xmlFileName);
+                Changed = true;
+                return SaveXml(xmlFileName);
+            }
         }
         public Int32 Execute(ref String response)
         {
@@ -193,9 +195,9 @@ namespace GALVEVO
         /// </summary>
         private String GetOperationName(String fileName)
         {
-            // Remove suffix
+            // Remove suffix; a dot in a folder name is none.
             Int32 index = fileName.LastIndexOf(".");
-            if (index > -1)
+            if (index > fileName.LastIndexOf("\\"))
             {
                 fileName = fileName.Substring(0, index);
             }

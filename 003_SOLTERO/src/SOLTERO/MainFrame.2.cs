@@ -191,8 +191,7 @@ namespace SOLTERO
         private void textScriptRootPath_TextChanged(object sender, EventArgs e)
         {
             // bSetupPageInit is false while SetupPageInit fills the controls, so loading values
-            // does not write them straight back. After the first load it stays true, so a later
-            // SetupPageInit writes each loaded value back to the config unchanged.
+            // does not write them straight back, nor lets the SSL box replace the stored port.
             if (bSetupPageInit)
                 configFileMgr.SetSolteroSettings(GalvevoConstants.strScriptRootPath, textScriptRootPath.Text);
         }
@@ -571,12 +570,15 @@ namespace SOLTERO
             try
             {
                 // The apply button and the timer both start workers, so this flag keeps a single
-                // fetch running at a time. An early return here leaves the flag alone because
-                // another worker owns it.
-                if (bEventsInProgrssing)
-                    return;
+                // fetch running at a time; it is tested and set under one lock. An early return
+                // here leaves the flag alone because another worker owns it.
+                lock (eventItems)
+                {
+                    if (bEventsInProgrssing)
+                        return;
 
-                bEventsInProgrssing = true;
+                    bEventsInProgrssing = true;
+                }
                 bool first = true;
                 List<EventData> eventsData = new List<EventData>();
                 do
@@ -638,10 +640,13 @@ namespace SOLTERO
         {
             try
             {
-                if (bEventsInProgrssing)
-                    return;
+                lock (eventItems)
+                {
+                    if (bEventsInProgrssing)
+                        return;
 
-                bEventsInProgrssing = true;
+                    bEventsInProgrssing = true;
+                }
                 List<EventData> eventsData = new List<EventData>();
                 CppWraper.GetEventDatas(eventFilter, ref eventsData, -1, false);
                 eventItems.Clear();
@@ -832,6 +837,7 @@ namespace SOLTERO
         /// </summary>
         private void SetupPageInit()
         {
+            bSetupPageInit = false;
             textScriptRootPath.Text = configFileMgr.GetSolteroSettings(GalvevoConstants.strScriptRootPath, defaultData.ScriptRootPath);
             numFrontInterval.Value = GetFrontInterval();
             numBackInterval.Value = GetBackInterval();
@@ -967,6 +973,7 @@ namespace SOLTERO
             if (key == null)
                 key = Registry.LocalMachine.CreateSubKey(REG_DTIOF_PARAMETER);
             key.SetValue(REG_CACHE_LOCATION, value);
+            key.Close();
         }
 
         /// <summary>

@@ -709,6 +709,7 @@ namespace SOLTERO
                                 TreeNode parent = node.Parent;
                                 if (parent != null)
                                 {
+                                    node.Text = e.Label;
                                     parent.Nodes.Remove(node);
                                     // 重排树.
                                     AddSortedNode(parent, node, true);

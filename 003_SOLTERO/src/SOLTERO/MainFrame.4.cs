@@ -17,6 +17,7 @@ namespace SOLTERO
 		{
 			// check inputed project and count of elements
 			int usedCount = 0;
+			string firstSrcPath = "";
 			foreach (DataGridViewRow row in dgvSourceTargetPaires.Rows)
 			{
 				// check empty line
@@ -42,6 +43,8 @@ namespace SOLTERO
 				}
 				else
 				{
+					if (usedCount == 0)
+						firstSrcPath = srcPath;
 					usedCount++;
 				}
 			}
@@ -94,8 +97,9 @@ namespace SOLTERO
 			bool tempOpName = false;
 			if (operationName.Length == 0)
 			{
-				// user does not specify operationName, we generate a temporary operationName
-				operationName = "[BEAM]" + (string)dgvSourceTargetPaires.Rows[0].Cells[0].Value;
+				// user does not specify operationName, we generate a temporary operationName from the
+				// first filled row
+				operationName = "[BEAM]" + firstSrcPath;
 				commandFileMgr.SetParameterNoDirty("OperationName", operationName);
 				tempOpName = true;
 			}

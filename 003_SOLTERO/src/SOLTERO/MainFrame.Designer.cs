@@ -901,6 +901,7 @@ namespace SOLTERO {
                     result = dlg.ShowDialog();
                     ckShowCancelConfirmDlg.Checked = dlg.PopupDialog();
                 }
+                dlg.Dispose();
 
                 if (result == DialogResult.OK)
                 {

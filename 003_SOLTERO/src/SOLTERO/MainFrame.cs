@@ -810,15 +810,15 @@ namespace SOLTERO
         MessageBox.Show(CppWraper.RcmgrGetstring("GUI", "STR_GUI_FETCH_EVENT_INPROGRESS"));
         return;
       }
-      // SelectedItems[0] throws when nothing is selected instead of returning null, so the null
-      // check below never catches that case.
+      // SelectedItems[0] throws when nothing is selected instead of returning null.
+      if (this.lvOperation.SelectedItems.Count == 0) return;
       ListViewItem selectedOprItem = this.lvOperation.SelectedItems[0];
       if (selectedOprItem == null) return;
       try
       {
         OperationData oprData = (OperationData)selectedOprItem.Tag;
-        // FindItemWithText matches by prefix, so task ID 12 can select the row for task 123.
-        ListViewItem item = this.lvEventList.FindItemWithText(oprData.taskID.ToString());
+        // The whole task ID is matched, so task 12 never selects the rows of task 123.
+        ListViewItem item = FindListViewItem(this.lvEventList, oprData.taskID.ToString());
         this.bCallEventTimeTick = false;
         // This relies on the events tab coming right after the operations tab.
         this.tabControl1.SelectTab(this.tabControl1.SelectedIndex + 1);
@@ -831,7 +831,7 @@ namespace SOLTERO
         {
           // When the task's events are not in the list, the filter is reset to this task with
           // component item 1 and level info, and the filter is applied to fetch them.
-          int index = this.cbTaskID.FindString(oprData.taskID.ToString());
+          int index = this.cbTaskID.FindStringExact(oprData.taskID.ToString());
           if(index>-1)
           {
             this.cbTaskID.ClearSelection();

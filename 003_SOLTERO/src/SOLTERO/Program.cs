@@ -51,7 +51,7 @@ namespace SOLTERO
             try
             {
                 // The native side is set up before the UI runs and shut down in reverse order
-                // after the main form closes.
+                // after the main form closes, or after a failure is shown.
                 GALVEVO.CppWraper.ResourcesManagerInit();
                 GALVEVO.CppWraper.Connect();
 
@@ -64,13 +64,16 @@ namespace SOLTERO
                 GALVEVO.CppWraper.RaiseUserPrivileges(parentHwnd, childHwnd);
 
                 Application.Run(new SOLTERO.MainFrame());
-
-                GALVEVO.CppWraper.Disconnect();
-                GALVEVO.CppWraper.ResourcesManagerUninit();
             }
             catch (Exception err)
             {
                 String message = err.Message;
+                MessageBox.Show(message);
+            }
+            finally
+            {
+                GALVEVO.CppWraper.Disconnect();
+                GALVEVO.CppWraper.ResourcesManagerUninit();
             }
         }
     }
