@@ -356,11 +356,14 @@ namespace DTPROG
         {
             ProgressGrup item = null;
 
-            foreach (ProgressGrup node in list)
+            lock (list)
             {
-                if (node.data.taskID == taskID)
+                foreach (ProgressGrup node in list)
                 {
-                    return node;
+                    if (node.data.taskID == taskID)
+                    {
+                        return node;
+                    }
                 }
             }
 
@@ -428,7 +431,11 @@ namespace DTPROG
             newItem.action.Tag = newItem;
             newItem.resume.Tag = newItem;
 
-            list.Add(newItem);
+            // FindItem reads the list on the UI thread while a worker adds rows.
+            lock (list)
+            {
+                list.Add(newItem);
+            }
 
             int itemHeight = 45;
 
@@ -655,6 +662,7 @@ namespace DTPROG
                     // When the box is unchecked, the cancel goes ahead without asking.
                     this.ckShowCancelConfirmDlg.Checked = confirmDlg.PopupDialog();
                 }
+                confirmDlg.Dispose();
 
                 if (confirmResult == DialogResult.OK)
                 {
@@ -780,11 +788,13 @@ namespace DTPROG
             try
             {
                 String path = Helpers.ExecutablePath + @"\soltero";
-                // A failed launch of the console is ignored without any message.
+                // A failed launch of the console is logged and its message shown.
                 System.Diagnostics.Process.Start(path, "1");                    
             }
-            catch(Exception)
+            catch(Exception err)
             {
+                CppWraper.LogException(err);
+                System.Windows.Forms.MessageBox.Show(err.Message);
             }
         }
 
@@ -895,12 +905,16 @@ namespace DTPROG
         {
             try
             {
-                if (this.lvOperationInProcess)
+                // Tested and set under one lock, so two queued updates never run together.
+                lock (this.list)
                 {
-                    return;
-                }
+                    if (this.lvOperationInProcess)
+                    {
+                        return;
+                    }
 
-                this.lvOperationInProcess = true;
+                    this.lvOperationInProcess = true;
+                }
 
                 List<OperationData> list = new List<OperationData>();
 

@@ -72,7 +72,7 @@ namespace DTPROG
             }
             
             // Order matters: resources are set up before connecting, and teardown runs in the
-            // reverse order, disconnect before uninit.
+            // reverse order, disconnect before uninit, also after a failure is shown.
             try
             {
                 // Initialize the resource manager.
@@ -87,15 +87,18 @@ namespace DTPROG
                 // Runs only after the message loop ends, while the server connection is still
                 // open.
                 form.CloseMainFrame();
-
+            }
+            catch (System.Exception err)
+            {
+                MessageBox.Show(err.Message);
+            }
+            finally
+            {
                 // Disconnect from the server
                 CppWraper.Disconnect();
 
                 // Net users release all resources which they occupy.
                 CppWraper.ResourcesManagerUninit();
-            }
-            catch (System.Exception)
-            {
             }
         }
     }
