@@ -1,7 +1,7 @@
 namespace GALVEVO
 {
     /// <summary>
-    /// Codes returned by the native layer; the explicit values fix gaps, so values 3 to 9 and 31 to
+    /// Codes returned by the native layer; the explicit values fix gaps, so values 3 to 9 and 30 to
     /// 97 are unused.
     /// </summary>
     public enum ResultCode
@@ -10,7 +10,7 @@ namespace GALVEVO
         DPMC_RC_NOT_CONNECTED_TOSRVR,
         DPMC_RC_COMM_FAILURE,
         /// <summary>
-        /// Numbering restarts at 10, so the members that follow are 11, 12 and so on, up to 30 for
+        /// Numbering restarts at 10, so the members that follow are 11, 12 and so on, up to 29 for
         /// DPMC_RC_DPMI_ERR.
         /// </summary>
         DPMC_RC_INVALID_DPMC_HANDLE = 10,
