@@ -97,7 +97,7 @@ namespace Tests
             using (var form = new MainFrame())
             {
                 StartTests.Pump(form);
-                Ui.Get<System.Windows.Forms.Timer>(form, "timer1").Enabled = false;
+                Ui.Get<System.Windows.Forms.Timer>(form, "timerRefresh").Enabled = false;
                 Assert.True(Ui.PumpUntil(() => !Ui.Get<bool>(form, "lvOperationInProcess")));
                 StartTask(1L << 30);
                 Thread.Sleep(500);

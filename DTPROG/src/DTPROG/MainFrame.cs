@@ -21,15 +21,15 @@ namespace DTPROG
         const int buttonWidth = 55;
 
         private System.ComponentModel.IContainer components;
-        private System.Windows.Forms.Timer timer1;
-        private System.Windows.Forms.Panel panel1;
+        private System.Windows.Forms.Timer timerRefresh;
+        private System.Windows.Forms.Panel panelTasks;
         private System.Windows.Forms.Button btnClose;
         private System.Windows.Forms.Button btnSOLTERO;
         private System.Windows.Forms.Label labelDemo;
         private System.Windows.Forms.ProgressBar progressBarDemo;
         private System.Windows.Forms.Button buttonDemo;
         private CheckBox ckAutoPopup;
-        private Button button1;
+        private Button btnRefresh;
         private CheckBox ckShowCancelConfirmDlg;
         private ToolTip tipPause;
         public ConfigFileMgr configFileMgr;
@@ -75,8 +75,7 @@ namespace DTPROG
             xmlMgr.RootName = "filter";
             xmlMgr.LoadXml();
 
-            String username = System.Windows.Forms.SystemInformation.UserName;
-            xmlMgr.SetValue("UserName", username);
+            xmlMgr.SetValue("UserName", System.Windows.Forms.SystemInformation.UserName);
             xmlMgr.SetValue("ConsoleName", "dtprog");
             // This filter, with the user and console names, is passed on every data fetch.
             filter = xmlMgr.GetXmlString();
@@ -95,36 +94,36 @@ namespace DTPROG
         {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainFrame));
-            this.timer1 = new System.Windows.Forms.Timer(this.components);
-            this.panel1 = new System.Windows.Forms.Panel();
+            this.timerRefresh = new System.Windows.Forms.Timer(this.components);
+            this.panelTasks = new System.Windows.Forms.Panel();
             this.labelDemo = new System.Windows.Forms.Label();
             this.progressBarDemo = new System.Windows.Forms.ProgressBar();
             this.buttonDemo = new System.Windows.Forms.Button();
             this.btnClose = new System.Windows.Forms.Button();
             this.btnSOLTERO = new System.Windows.Forms.Button();
             this.ckAutoPopup = new System.Windows.Forms.CheckBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this.btnRefresh = new System.Windows.Forms.Button();
             this.ckShowCancelConfirmDlg = new System.Windows.Forms.CheckBox();
             this.tipPause = new System.Windows.Forms.ToolTip(this.components);
-            this.panel1.SuspendLayout();
+            this.panelTasks.SuspendLayout();
             this.SuspendLayout();
             // 
-            // timer1
+            // timerRefresh
             // 
-            this.timer1.Enabled = true;
-            this.timer1.Tick += new System.EventHandler(this.timer1_Tick);
+            this.timerRefresh.Enabled = true;
+            this.timerRefresh.Tick += new System.EventHandler(this.timerRefresh_Tick);
             // 
-            // panel1
+            // panelTasks
             // 
-            this.panel1.Anchor = System.Windows.Forms.AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            this.panel1.AutoScroll = true;
-            this.panel1.Controls.Add(this.labelDemo);
-            this.panel1.Controls.Add(this.progressBarDemo);
-            this.panel1.Controls.Add(this.buttonDemo);
-            this.panel1.Location = new System.Drawing.Point(5, 3);
-            this.panel1.Name = "panel1";
-            this.panel1.Size = new System.Drawing.Size(422, 189);
-            this.panel1.TabIndex = 3;
+            this.panelTasks.Anchor = System.Windows.Forms.AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            this.panelTasks.AutoScroll = true;
+            this.panelTasks.Controls.Add(this.labelDemo);
+            this.panelTasks.Controls.Add(this.progressBarDemo);
+            this.panelTasks.Controls.Add(this.buttonDemo);
+            this.panelTasks.Location = new System.Drawing.Point(5, 3);
+            this.panelTasks.Name = "panelTasks";
+            this.panelTasks.Size = new System.Drawing.Size(422, 189);
+            this.panelTasks.TabIndex = 3;
             // 
             // labelDemo
             // 
@@ -195,16 +194,16 @@ namespace DTPROG
             this.ckAutoPopup.Text = "Auto Pop-up";
             this.ckAutoPopup.UseVisualStyleBackColor = true;
             // 
-            // button1
+            // btnRefresh
             // 
-            this.button1.Anchor = System.Windows.Forms.AnchorStyles.Bottom | AnchorStyles.Right;
-            this.button1.Location = new System.Drawing.Point(160, 217);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(75, 23);
-            this.button1.TabIndex = 5;
-            this.button1.Text = "&Refresh";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.btnRefresh.Anchor = System.Windows.Forms.AnchorStyles.Bottom | AnchorStyles.Right;
+            this.btnRefresh.Location = new System.Drawing.Point(160, 217);
+            this.btnRefresh.Name = "btnRefresh";
+            this.btnRefresh.Size = new System.Drawing.Size(75, 23);
+            this.btnRefresh.TabIndex = 5;
+            this.btnRefresh.Text = "&Refresh";
+            this.btnRefresh.UseVisualStyleBackColor = true;
+            this.btnRefresh.Click += new System.EventHandler(this.btnRefresh_Click);
             // 
             // ckShowCancelConfirmDlg
             // 
@@ -229,9 +228,9 @@ namespace DTPROG
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(431, 249);
             this.Controls.Add(this.ckShowCancelConfirmDlg);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.btnRefresh);
             this.Controls.Add(this.ckAutoPopup);
-            this.Controls.Add(this.panel1);
+            this.Controls.Add(this.panelTasks);
             this.Controls.Add(this.btnSOLTERO);
             this.Controls.Add(this.btnClose);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
@@ -242,7 +241,7 @@ namespace DTPROG
             this.TopMost = true;
             this.Load += new System.EventHandler(this.MainFrame_Load);
             this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.MainFrame_KeyUp);
-            this.panel1.ResumeLayout(false);
+            this.panelTasks.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
@@ -304,7 +303,7 @@ namespace DTPROG
         {
             // The configured interval is in seconds, with a default of 1: a setting of 5 gives
             // 5000 ms.
-            timer1.Interval = 1000 * configFileMgr.GetSolteroSettings(GalvevoConstants.strProgressInterval, 1);
+            timerRefresh.Interval = 1000 * configFileMgr.GetSolteroSettings(GalvevoConstants.strProgressInterval, 1);
 
             try
             {
@@ -331,7 +330,7 @@ namespace DTPROG
 
         #endregion
 
-        private void timer1_Tick(object sender, EventArgs e)
+        private void timerRefresh_Tick(object sender, EventArgs e)
         {
             // A tick is skipped while a load or update is still running. F5 and Refresh also come
             // through here.
@@ -387,9 +386,9 @@ namespace DTPROG
                 return;
             }
 
-            // Rows of operation type 1 are never created, and UpdateOperationData ignores them
+            // Rows of operation type VIEW are never created, and UpdateOperationData ignores them
             // too.
-            if (data.operationType == 1)
+            if (data.operationType == (int)operation_type_t.OPERATION_TYPE_VIEW)
             {
                 return;
             }
@@ -417,7 +416,7 @@ namespace DTPROG
             // Each row takes two tab indices, so this is twice the row count before the row is
             // added: the third row (Count 2) gets resume tab 4 and cancel tab 5. The same counter
             // suffixes the control names.
-            int itemCount = this.list.Count * 2;;
+            int tabIndex = this.list.Count * 2;
 
             ProgressGrup newItem = new ProgressGrup();
 
@@ -443,7 +442,7 @@ namespace DTPROG
             panel.Dock = System.Windows.Forms.DockStyle.Top;
             panel.Size = new System.Drawing.Size(200, itemHeight);
             // The row panel is kept in panelList and reaches the screen only when
-            // RefreshOperationData copies panelList into panel1.
+            // RefreshOperationData copies panelList into panelTasks.
             panelList.Add(panel);
             newItem.panel = panel;
 
@@ -461,8 +460,8 @@ namespace DTPROG
             newItem.name.Anchor = System.Windows.Forms.AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             newItem.name.AutoSize = true;
             newItem.name.Location = new System.Drawing.Point(tmpX, tmpY);
-            newItem.name.Name = String.Format("label{0}", itemCount);
-            newItem.name.Size = new System.Drawing.Size(width, 15);
+            newItem.name.Name = String.Format("label{0}", tabIndex);
+            newItem.name.Size = new System.Drawing.Size(width, labelHeight);
             newItem.name.Text = data.operationName;
             newItem.name.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
 
@@ -476,9 +475,9 @@ namespace DTPROG
             // further down.
             newItem.resume.Anchor = System.Windows.Forms.AnchorStyles.Top | AnchorStyles.Right;
             newItem.resume.Location = new System.Drawing.Point(tmpX, tmpY - 1);
-            newItem.resume.Name = String.Format("resumeButton{0}", itemCount);
+            newItem.resume.Name = String.Format("resumeButton{0}", tabIndex);
             newItem.resume.Size = new System.Drawing.Size(buttonWidth, buttonHeight);
-            newItem.resume.TabIndex = itemCount++;
+            newItem.resume.TabIndex = tabIndex++;
             newItem.resume.Text = "Resume";
             newItem.resume.UseVisualStyleBackColor = true;
             newItem.resume.Click += new System.EventHandler(this.resumeBtn_Click);
@@ -492,9 +491,9 @@ namespace DTPROG
             // Cancel sits to the left of Resume: x = 135 - 5 - 55 = 75.
             newItem.action.Anchor = System.Windows.Forms.AnchorStyles.Top | AnchorStyles.Right;
             newItem.action.Location = new System.Drawing.Point(tmpX, tmpY - 1);
-            newItem.action.Name = String.Format("cancelButton{0}", itemCount);
+            newItem.action.Name = String.Format("cancelButton{0}", tabIndex);
             newItem.action.Size = new System.Drawing.Size(buttonWidth, buttonHeight);
-            newItem.action.TabIndex = itemCount;
+            newItem.action.TabIndex = tabIndex;
             newItem.action.Text = "Cancel";
             newItem.action.UseVisualStyleBackColor = true;
             newItem.action.Click += new System.EventHandler(this.actionBtn_Click);
@@ -507,12 +506,12 @@ namespace DTPROG
             // anchoring widens it.
             width = panel.Width - buttonHeight - 2 * buttonWidth - start_x;
             newItem.bar.Anchor = System.Windows.Forms.AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            newItem.bar.Location = new System.Drawing.Point(10, tmpY);
-            newItem.bar.Name = String.Format("progressBar{0}", itemCount);
+            newItem.bar.Location = new System.Drawing.Point(start_x, tmpY);
+            newItem.bar.Name = String.Format("progressBar{0}", tabIndex);
             newItem.bar.Size = new System.Drawing.Size(width, progressHeight);
             newItem.bar.Value = data.progress;
 
-            if (data.operationType == 1)
+            if (data.operationType == (int)operation_type_t.OPERATION_TYPE_VIEW)
             {
                 SetAsProjectStyle(ref newItem);
             }
@@ -527,7 +526,7 @@ namespace DTPROG
             // The status label takes the bar's exact place and size. The two are shown one at a
             // time.
             newItem.status.Location = newItem.bar.Location;
-            newItem.status.Name = String.Format("status{0}", itemCount);
+            newItem.status.Name = String.Format("status{0}", tabIndex);
             newItem.status.Size = newItem.bar.Size;
             newItem.status.Text = "Canceled";
             newItem.status.Visible = false;
@@ -539,7 +538,7 @@ namespace DTPROG
             /// 
             /// Save the data in the node
             /// 
-            if (data.operationType != 1)
+            if (data.operationType != (int)operation_type_t.OPERATION_TYPE_VIEW)
             {
                 switch ((task_status_t)data.taskStatus)
                 {
@@ -584,7 +583,7 @@ namespace DTPROG
                 return;
             }
 
-            if (this.updatedItem.data.operationType == 1)
+            if (this.updatedItem.data.operationType == (int)operation_type_t.OPERATION_TYPE_VIEW)
             {
                 return;
             }
@@ -674,7 +673,7 @@ namespace DTPROG
                     String taskID = selItem.data.taskID.ToString();
 
                     retStr = CppWraper.KillTask(taskID, ref status);
-                    if (status != 0)
+                    if (status != (int)rslt_code_t.RSLT_SUCCESS)
                     {
                         String info = String.Format(CppWraper.RcmgrGetstring("GUI", "STR_GUI_CANCEL_FAILED"), retStr);
 
@@ -717,7 +716,7 @@ namespace DTPROG
                 String taskID = selItem.data.taskID.ToString();
                 retStr = CppWraper.ResumeTask(taskID, ref status);
 
-                if (status != 0)
+                if (status != (int)rslt_code_t.RSLT_SUCCESS)
                 {
                     String info = String.Format(CppWraper.RcmgrGetstring("GUI", "STR_GUI_RESUME_FAILED"), retStr);
 
@@ -789,7 +788,7 @@ namespace DTPROG
             {
                 String path = Helpers.ExecutablePath + @"\soltero";
                 // A failed launch of the console is logged and its message shown.
-                System.Diagnostics.Process.Start(path, "1");                    
+                System.Diagnostics.Process.Start(path, ((int)TabOrder.TO_OPERATION).ToString());                    
             }
             catch(Exception err)
             {
@@ -813,11 +812,10 @@ namespace DTPROG
 
         private void MainFrame_KeyUp(object sender, KeyEventArgs e)
         {
-            Keys key = e.KeyCode;
-            switch (key)
+            switch (e.KeyCode)
             {
                 case Keys.F5:
-                    timer1_Tick(null, null);
+                    timerRefresh_Tick(null, null);
                     break;
 
                 default:
@@ -852,8 +850,7 @@ namespace DTPROG
                     DateTime utcTime = new DateTime(1970, 1, 1);
                     DateTime curTime = DateTime.Now;
                     curTime = curTime.ToUniversalTime();
-                    TimeSpan sec = curTime - utcTime;
-                    UInt32 timeVal = (UInt32)sec.TotalSeconds;
+                    UInt32 timeVal = (UInt32)(curTime - utcTime).TotalSeconds;
 
                     // Data is fetched in pages of operationBlockSize, and only the first call is
                     // flagged as the first load. A full page means there may be more: 250 tasks
@@ -882,15 +879,13 @@ namespace DTPROG
                     }
                     
                     // Rows go on screen after each page instead of after the whole load.
-                    LoadDataCallback d = new LoadDataCallback(this.RefreshOperationData);
-                    this.Invoke(d);
+                    this.Invoke(new LoadDataCallback(this.RefreshOperationData));
 
                 } while (list.Count == operationBlockSize);
 
                 if (this.taskNameList.Length > 0)
                 {
-                    Callback show = new Callback(this.ShowPauseMessageBox);
-                    this.Invoke(show);
+                    this.Invoke(new Callback(this.ShowPauseMessageBox));
                 }
             }
             catch (Exception err)
@@ -961,12 +956,11 @@ namespace DTPROG
                             return;
                         }
 
-                        LoadDataCallback d = new LoadDataCallback(this.UpdateOperationData);
-                        this.Invoke(d);
+                        this.Invoke(new LoadDataCallback(this.UpdateOperationData));
                     }
                 }
 
-                // panel1 is rebuilt only when AddItem created new row panels. Existing rows are
+                // panelTasks is rebuilt only when AddItem created new row panels. Existing rows are
                 // updated in place.
                 if (oldPanelNum != this.panelList.Count)
                 {
@@ -976,14 +970,12 @@ namespace DTPROG
                         return;
                     }
 
-                    LoadDataCallback d = new LoadDataCallback(this.RefreshOperationData);
-                    this.Invoke(d);
+                    this.Invoke(new LoadDataCallback(this.RefreshOperationData));
                 }
 
                 if (this.taskNameList.Length > 0)
                 {
-                    Callback show = new Callback(this.ShowPauseMessageBox);
-                    this.Invoke(show);
+                    this.Invoke(new Callback(this.ShowPauseMessageBox));
                 }
             }
             catch (Exception err)
@@ -998,10 +990,10 @@ namespace DTPROG
         {
             try
             {
-                // panel1 is emptied and refilled from panelList, so panelList decides which rows
+                // panelTasks is emptied and refilled from panelList, so panelList decides which rows
                 // show and in what order.
-                this.panel1.Controls.Clear();
-                this.panel1.Controls.AddRange(panelList.ToArray());
+                this.panelTasks.Controls.Clear();
+                this.panelTasks.Controls.AddRange(panelList.ToArray());
             }
             catch (Exception err)
             {
@@ -1048,21 +1040,21 @@ namespace DTPROG
 
         #endregion
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnRefresh_Click(object sender, EventArgs e)
         {
-            timer1_Tick(null, null);
+            timerRefresh_Tick(null, null);
         }
 
         // Handle the window operation state save and restore
         private void LoadState(object sender, Microsoft.Win32.RegistryKey key)
         {
             // If the value is missing, the default of 1 leaves the confirmation dialog on.
-            this.ckShowCancelConfirmDlg.Checked = (((int)key.GetValue("ShowCancelConfirmDlg", 1)) == 1) ? true : false; ;
+            this.ckShowCancelConfirmDlg.Checked = (((int)key.GetValue("ShowCancelConfirmDlg", (int)CkShowConfirmationDlg.CKFLAG_TRUE)) == (int)CkShowConfirmationDlg.CKFLAG_TRUE) ? true : false; ;
         }
 
         private void SaveState(object sender, Microsoft.Win32.RegistryKey key)
         {
-            key.SetValue("ShowCancelConfirmDlg", this.ckShowCancelConfirmDlg.Checked ? 1 : 0);
+            key.SetValue("ShowCancelConfirmDlg", this.ckShowCancelConfirmDlg.Checked ? (int)CkShowConfirmationDlg.CKFLAG_TRUE : 0);
         }
     }
 }
