@@ -25,7 +25,7 @@ namespace DPME
             System.Windows.Forms.TreeNode treeNode5 = new System.Windows.Forms.TreeNode("9/1/2010 9:00 PM", new System.Windows.Forms.TreeNode[] {
             treeNode4});
             this.panelMain = new System.Windows.Forms.Panel();
-            this.contextMenuStrip1 = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this.cmsMain = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.tsmiConnect = new System.Windows.Forms.ToolStripMenuItem();
             this.tsmiShowRestoreConfirmDlg = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
@@ -38,7 +38,7 @@ namespace DPME
             this.scMain = new System.Windows.Forms.SplitContainer();
             this.scDataSource = new System.Windows.Forms.SplitContainer();
             this.tvDataSource = new System.Windows.Forms.TreeView();
-            this.imageList1 = new System.Windows.Forms.ImageList(this.components);
+            this.imageListNodes = new System.Windows.Forms.ImageList(this.components);
             this.tvItems = new System.Windows.Forms.TreeView();
             this.tvVersions = new System.Windows.Forms.TreeView();
             this.btnAdd = new System.Windows.Forms.Button();
@@ -51,15 +51,15 @@ namespace DPME
             this.lblSourceServer = new System.Windows.Forms.Label();
             this.btnRefresh = new System.Windows.Forms.Button();
             this.lblLatestTime = new System.Windows.Forms.Label();
-            this.label1 = new System.Windows.Forms.Label();
+            this.lblRecoverToServer = new System.Windows.Forms.Label();
             this.txtReciverServer = new System.Windows.Forms.TextBox();
             this.btnDelete = new System.Windows.Forms.Button();
-            this.label2 = new System.Windows.Forms.Label();
+            this.lblDpmServer = new System.Windows.Forms.Label();
             this.txtDMPServer = new System.Windows.Forms.TextBox();
             this.btnBEMToServer = new System.Windows.Forms.Button();
             this.fbDialog = new System.Windows.Forms.FolderBrowserDialog();
             this.panelMain.SuspendLayout();
-            this.contextMenuStrip1.SuspendLayout();
+            this.cmsMain.SuspendLayout();
             this.scMain.Panel1.SuspendLayout();
             this.scMain.Panel2.SuspendLayout();
             this.scMain.SuspendLayout();
@@ -71,7 +71,7 @@ namespace DPME
             // 
             // panelMain
             // 
-            this.panelMain.ContextMenuStrip = this.contextMenuStrip1;
+            this.panelMain.ContextMenuStrip = this.cmsMain;
             this.panelMain.Controls.Add(this.btnEatimate);
             this.panelMain.Controls.Add(this.btnDeleteAll);
             this.panelMain.Controls.Add(this.scMain);
@@ -80,10 +80,10 @@ namespace DPME
             this.panelMain.Controls.Add(this.lblSourceServer);
             this.panelMain.Controls.Add(this.btnRefresh);
             this.panelMain.Controls.Add(this.lblLatestTime);
-            this.panelMain.Controls.Add(this.label1);
+            this.panelMain.Controls.Add(this.lblRecoverToServer);
             this.panelMain.Controls.Add(this.txtReciverServer);
             this.panelMain.Controls.Add(this.btnDelete);
-            this.panelMain.Controls.Add(this.label2);
+            this.panelMain.Controls.Add(this.lblDpmServer);
             this.panelMain.Controls.Add(this.txtDMPServer);
             this.panelMain.Controls.Add(this.btnBEMToServer);
             this.panelMain.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -92,9 +92,9 @@ namespace DPME
             this.panelMain.Size = new System.Drawing.Size(686, 462);
             this.panelMain.TabIndex = 22;
             // 
-            // contextMenuStrip1
+            // cmsMain
             // 
-            this.contextMenuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.cmsMain.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.tsmiConnect,
             this.tsmiShowRestoreConfirmDlg,
             this.toolStripSeparator1,
@@ -102,8 +102,8 @@ namespace DPME
             this.tsmiAbout,
             this.toolStripSeparator2,
             this.tsmiExit});
-            this.contextMenuStrip1.Name = "contextMenuStrip1";
-            this.contextMenuStrip1.Size = new System.Drawing.Size(258, 126);
+            this.cmsMain.Name = "cmsMain";
+            this.cmsMain.Size = new System.Drawing.Size(258, 126);
             // 
             // tsmiConnect
             // 
@@ -227,7 +227,7 @@ namespace DPME
             this.tvDataSource.HideSelection = false;
             this.tvDataSource.HotTracking = true;
             this.tvDataSource.ImageIndex = 0;
-            this.tvDataSource.ImageList = this.imageList1;
+            this.tvDataSource.ImageList = this.imageListNodes;
             this.tvDataSource.Location = new System.Drawing.Point(0, 0);
             this.tvDataSource.Name = "tvDataSource";
             treeNode1.Name = "Node0";
@@ -242,25 +242,25 @@ namespace DPME
             this.tvDataSource.BeforeCollapse += new System.Windows.Forms.TreeViewCancelEventHandler(this.treeView_BeforeCollapse);
             this.tvDataSource.NodeMouseClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.treeView_NodeMouseClick);
             // 
-            // imageList1
+            // imageListNodes
             // 
-            for (int i = 0; i < 15; i++) this.imageList1.Images.Add(new System.Drawing.Bitmap(16, 16));
-            this.imageList1.TransparentColor = System.Drawing.Color.Transparent;
-            this.imageList1.Images.SetKeyName(0, "icon-repository.gif");
-            this.imageList1.Images.SetKeyName(1, "icon-server.gif");
-            this.imageList1.Images.SetKeyName(2, "icon-datatype-fs.gif");
-            this.imageList1.Images.SetKeyName(3, "icon-datatype-exch.gif");
-            this.imageList1.Images.SetKeyName(4, "icon-datatype-sql.gif");
-            this.imageList1.Images.SetKeyName(5, "icon-datagroup-fs.gif");
-            this.imageList1.Images.SetKeyName(6, "icon-datagroup-exch.gif");
-            this.imageList1.Images.SetKeyName(7, "icon-datagroup-sql.gif");
-            this.imageList1.Images.SetKeyName(8, "icon-volume.gif");
-            this.imageList1.Images.SetKeyName(9, "icon-datasource-exch.gif");
-            this.imageList1.Images.SetKeyName(10, "icon-database.gif");
-            this.imageList1.Images.SetKeyName(11, "icon-folder.gif");
-            this.imageList1.Images.SetKeyName(12, "icon-file.gif");
-            this.imageList1.Images.SetKeyName(13, "icon-trashcan.gif");
-            this.imageList1.Images.SetKeyName(14, "1.ico");
+            for (int i = 0; i < 15; i++) this.imageListNodes.Images.Add(new System.Drawing.Bitmap(16, 16));
+            this.imageListNodes.TransparentColor = System.Drawing.Color.Transparent;
+            this.imageListNodes.Images.SetKeyName(0, "icon-repository.gif");
+            this.imageListNodes.Images.SetKeyName(1, "icon-server.gif");
+            this.imageListNodes.Images.SetKeyName(2, "icon-datatype-fs.gif");
+            this.imageListNodes.Images.SetKeyName(3, "icon-datatype-exch.gif");
+            this.imageListNodes.Images.SetKeyName(4, "icon-datatype-sql.gif");
+            this.imageListNodes.Images.SetKeyName(5, "icon-datagroup-fs.gif");
+            this.imageListNodes.Images.SetKeyName(6, "icon-datagroup-exch.gif");
+            this.imageListNodes.Images.SetKeyName(7, "icon-datagroup-sql.gif");
+            this.imageListNodes.Images.SetKeyName(8, "icon-volume.gif");
+            this.imageListNodes.Images.SetKeyName(9, "icon-datasource-exch.gif");
+            this.imageListNodes.Images.SetKeyName(10, "icon-database.gif");
+            this.imageListNodes.Images.SetKeyName(11, "icon-folder.gif");
+            this.imageListNodes.Images.SetKeyName(12, "icon-file.gif");
+            this.imageListNodes.Images.SetKeyName(13, "icon-trashcan.gif");
+            this.imageListNodes.Images.SetKeyName(14, "1.ico");
             // 
             // tvItems
             // 
@@ -271,7 +271,7 @@ namespace DPME
             this.tvItems.HideSelection = false;
             this.tvItems.HotTracking = true;
             this.tvItems.ImageIndex = 0;
-            this.tvItems.ImageList = this.imageList1;
+            this.tvItems.ImageList = this.imageListNodes;
             this.tvItems.Location = new System.Drawing.Point(174, 0);
             this.tvItems.Name = "tvItems";
             this.tvItems.SelectedImageIndex = 0;
@@ -407,14 +407,14 @@ namespace DPME
             this.lblLatestTime.TabIndex = 35;
             this.lblLatestTime.Text = "Last refreshed 4:50 PM 10/01/10";
             // 
-            // label1
+            // lblRecoverToServer
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(198, 12);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(104, 13);
-            this.label1.TabIndex = 34;
-            this.label1.Text = "Server to recover to:";
+            this.lblRecoverToServer.AutoSize = true;
+            this.lblRecoverToServer.Location = new System.Drawing.Point(198, 12);
+            this.lblRecoverToServer.Name = "lblRecoverToServer";
+            this.lblRecoverToServer.Size = new System.Drawing.Size(104, 13);
+            this.lblRecoverToServer.TabIndex = 34;
+            this.lblRecoverToServer.Text = "Server to recover to:";
             // 
             // txtReciverServer
             // 
@@ -438,14 +438,14 @@ namespace DPME
             this.btnDelete.UseVisualStyleBackColor = true;
             this.btnDelete.Click += new System.EventHandler(this.btnDelete_Click);
             // 
-            // label2
+            // lblDpmServer
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(14, 12);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(142, 13);
-            this.label2.TabIndex = 10;
-            this.label2.Text = "DPM Server to recover from:";
+            this.lblDpmServer.AutoSize = true;
+            this.lblDpmServer.Location = new System.Drawing.Point(14, 12);
+            this.lblDpmServer.Name = "lblDpmServer";
+            this.lblDpmServer.Size = new System.Drawing.Size(142, 13);
+            this.lblDpmServer.TabIndex = 10;
+            this.lblDpmServer.Text = "DPM Server to recover from:";
             // 
             // txtDMPServer
             // 
@@ -476,7 +476,7 @@ namespace DPME
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(686, 462);
-            this.ContextMenuStrip = this.contextMenuStrip1;
+            this.ContextMenuStrip = this.cmsMain;
             this.Controls.Add(this.panelMain);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MinimumSize = new System.Drawing.Size(700, 500);
@@ -486,7 +486,7 @@ namespace DPME
             this.Load += new System.EventHandler(this.MainFrame_Load);
             this.panelMain.ResumeLayout(false);
             this.panelMain.PerformLayout();
-            this.contextMenuStrip1.ResumeLayout(false);
+            this.cmsMain.ResumeLayout(false);
             this.scMain.Panel1.ResumeLayout(false);
             this.scMain.Panel2.ResumeLayout(false);
             this.scMain.Panel2.PerformLayout();
@@ -504,10 +504,10 @@ namespace DPME
         private System.Windows.Forms.SplitContainer scDataSource;
         private System.Windows.Forms.DataGridView dgPaths;
         private System.Windows.Forms.Button btnDelete;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label lblDpmServer;
         private System.Windows.Forms.TextBox txtDMPServer;
         private System.Windows.Forms.Button btnBEMToServer;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label lblRecoverToServer;
         private System.Windows.Forms.TextBox txtReciverServer;
         private System.Windows.Forms.Button btnRefresh;
         private System.Windows.Forms.Label lblLatestTime;
@@ -522,9 +522,9 @@ namespace DPME
         private System.Windows.Forms.TreeView tvItems;
         private System.Windows.Forms.DataGridViewTextBoxColumn colSourcePath;
         private System.Windows.Forms.DataGridViewTextBoxColumn colTargetPath;
-        private System.Windows.Forms.ImageList imageList1;
+        private System.Windows.Forms.ImageList imageListNodes;
         private System.Windows.Forms.FolderBrowserDialog fbDialog;
-        private System.Windows.Forms.ContextMenuStrip contextMenuStrip1;
+        private System.Windows.Forms.ContextMenuStrip cmsMain;
         private System.Windows.Forms.ToolStripMenuItem tsmiShowRestoreConfirmDlg;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
         private System.Windows.Forms.ToolStripMenuItem tsmiExit;

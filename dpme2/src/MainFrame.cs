@@ -38,7 +38,7 @@ namespace DPME
 
         /// <summary>
         /// These values are cast to int and used as image indices, so their order must stay aligned
-        /// with the entries in imageList1.
+        /// with the entries in imageListNodes.
         /// </summary>
         enum IconID
         {
@@ -125,9 +125,8 @@ namespace DPME
             windowState.LoadStateEvent += new WindowStateSaver.WindowStateDelegate(LoadState);
             windowState.SaveStateEvent += new WindowStateSaver.WindowStateDelegate(SaveState);
             // dBeamerDPM use Product Data Path to store Help file
-            String productDataPath = Helpers.ProductDataPath;
             // The path is joined by plain concatenation, with no separator added.
-            helpFilePath = productDataPath + GalvevoConstants.HelpFileName;
+            helpFilePath = Helpers.ProductDataPath + GalvevoConstants.HelpFileName;
         }
 
         //deconstruct the MainFrame class, to make sure the connection be cleared.
@@ -413,32 +412,32 @@ namespace DPME
                                 }
                                 // remove the grandparent directory
                                 string mediaPath = child.name;
-                                int fwSlashPos = mediaPath.IndexOf("\\");
-                                if (fwSlashPos != -1)
+                                int backslashPos = mediaPath.IndexOf("\\");
+                                if (backslashPos != -1)
                                 {
-                                    mediaPath = mediaPath.Substring(fwSlashPos + 1);
+                                    mediaPath = mediaPath.Substring(backslashPos + 1);
                                     // if it is an incremental folder, remove the parent folder
                                     if (!isFull)
                                     {
-                                        fwSlashPos = mediaPath.IndexOf("\\");
-                                        if (fwSlashPos == -1)
+                                        backslashPos = mediaPath.IndexOf("\\");
+                                        if (backslashPos == -1)
                                         {
                                             continue;
                                         }
-                                        mediaPath = mediaPath.Substring(fwSlashPos + 1);
+                                        mediaPath = mediaPath.Substring(backslashPos + 1);
                                     }
                                     // add a pair, if the device info is not retrieved yet, bring up the screen
-                                    fwSlashPos = mediaPath.IndexOf("\\");
-                                    if (fwSlashPos != -1)
+                                    backslashPos = mediaPath.IndexOf("\\");
+                                    if (backslashPos != -1)
                                     {
                                         string driveLetter = mediaPath.Substring(0, 1);
                                         if (bOriginal)
                                         {
-                                            mediaPath = driveLetter+":"+mediaPath.Substring(fwSlashPos);
+                                            mediaPath = driveLetter+":"+mediaPath.Substring(backslashPos);
                                         }
                                         else
                                         {
-                                            mediaPath = target + mediaPath.Substring(fwSlashPos);
+                                            mediaPath = target + mediaPath.Substring(backslashPos);
                                         }
                                         // Collapses the doubled separator that appears when the
                                         // chosen target already ends in a backslash. For example,
@@ -674,7 +673,7 @@ namespace DPME
                         // status box is never blank.
                         if (incResult.Length == 0)
                         {
-                            incResult = CppWraper.RcmgrGetstring(98);
+                            incResult = CppWraper.RcmgrGetstring((uint)ResultCode.DPMC_RC_UNKNOWN);
                         }
                         MessageBox.Show(incResult, CppWraper.RcmgrGetstring("GUI", "STR_GUI_DPME_EXECUTION_STATUS"));
                         return;
@@ -751,8 +750,7 @@ namespace DPME
                     }
                     else
                     {
-                        string msgStr = string.Format(CppWraper.RcmgrGetstring("GUI", "STR_GUI_COMMAND_FAILED"), failureString);
-                        MessageBox.Show(msgStr, CppWraper.RcmgrGetstring("GUI", "STR_GUI_DPME_EXECUTION_STATUS"));
+                        MessageBox.Show(string.Format(CppWraper.RcmgrGetstring("GUI", "STR_GUI_COMMAND_FAILED"), failureString), CppWraper.RcmgrGetstring("GUI", "STR_GUI_DPME_EXECUTION_STATUS"));
                     }
                 }
             }
@@ -785,8 +783,7 @@ namespace DPME
 
         private void tsmiAbout_Click(object sender, EventArgs e)
         {
-            About dlg = new About();
-            dlg.ShowDialog();
+            new About().ShowDialog();
         }
 
         private void LoadState(object sender, RegistryKey key)
@@ -890,8 +887,8 @@ namespace DPME
             {
                return target;
             }
-            int index2 = target.IndexOf("Backup", index, StringComparison.CurrentCultureIgnoreCase);
-            if (index2 < 0)
+            int backupIndex = target.IndexOf("Backup", index, StringComparison.CurrentCultureIgnoreCase);
+            if (backupIndex < 0)
             {
                 return target;
             }
@@ -899,7 +896,7 @@ namespace DPME
             // following "Backup" (6 characters) with timestampPath. For example, with
             // timestampPath "inc\n", "C:\x\DPM_SQL_PROTECT\s\Backup\f.trn" becomes
             // "C:\x\inc\n\f.trn".
-            return target.Substring(0, index) + timestampPath + target.Substring(index2 + 6);
+            return target.Substring(0, index) + timestampPath + target.Substring(backupIndex + 6);
         }
 
         private void GetMachineList()
@@ -1129,10 +1126,9 @@ namespace DPME
             }
 
             List<DpmcFileInfo> children = new List<DpmcFileInfo>();
-            string empty = string.Empty;
             IntPtr fileHandle = IntPtr.Zero;
             // The last argument is true for every type except the filesystem type.
-            rc = CppWraper.DmpcFileGetRootChildren(info.mountPoint, empty, ref children, ref fileHandle, false, _dsType != DpmcDsType.DPMC_DS_TYPE_FS);
+            rc = CppWraper.DmpcFileGetRootChildren(info.mountPoint, string.Empty, ref children, ref fileHandle, false, _dsType != DpmcDsType.DPMC_DS_TYPE_FS);
             if (rc != ResultCode.DPMC_RC_SUCCESS)
             {
                 return;
