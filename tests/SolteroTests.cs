@@ -32,7 +32,7 @@ namespace Tests
         readonly System.Windows.Forms.Timer guard = new System.Windows.Forms.Timer { Interval = 500 };
         readonly List<string> unexpected = new List<string>();
 
-        // MainFrame_Load reads the start tab from the process's arguments; the test host's own
+        // MainFrame_Shown reads the start tab from the process's arguments; the test host's own
         // ("--port ...") are no tab index, so each start gets the console's arguments here.
         [DllImport("__Internal")]
         static extern int mono_runtime_set_main_args(int argc, string[] argv);

@@ -109,12 +109,9 @@ namespace GALVEVO
             {
                 XmlElement element = xmlFile.CreateElement("SourceTargetPair");
                 sourceTargetPaires.AppendChild(element);
-                XmlElement source_element = xmlFile.CreateElement("Source");
-                element.AppendChild(source_element);
-                XmlElement target_element = xmlFile.CreateElement("Target");
-                element.AppendChild(target_element);
-                XmlElement isfile_element = xmlFile.CreateElement("IsFile");
-                element.AppendChild(isfile_element);
+                element.AppendChild(xmlFile.CreateElement("Source"));
+                element.AppendChild(xmlFile.CreateElement("Target"));
+                element.AppendChild(xmlFile.CreateElement("IsFile"));
             }
 
             nodelist = sourceTargetPaires.GetElementsByTagName("SourceTargetPair");
@@ -167,8 +164,7 @@ namespace GALVEVO
                 }
                 // Keeps the folder of the chosen file, so "D:\Tasks\a.xml" leaves initialDirectory as
                 // "D:\Tasks".
-                int index = xmlFileName.LastIndexOf("\\");
-                initialDirectory = xmlFileName.Substring(0, index);
+                initialDirectory = xmlFileName.Substring(0, xmlFileName.LastIndexOf("\\"));
 
                 Changed = true;
                 return SaveXml(xmlFileName);
@@ -218,8 +214,7 @@ namespace GALVEVO
         /// </summary>
         private String SaveXml(String xmlFileName)
         {
-            String operationName = GetOperationName(xmlFileName);
-            SetParameterNoDirty("OperationName", operationName);
+            SetParameterNoDirty("OperationName", GetOperationName(xmlFileName));
 
             SaveXml();
             Changed = false;

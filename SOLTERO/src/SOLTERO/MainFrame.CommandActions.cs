@@ -121,8 +121,7 @@ namespace SOLTERO
 			}
 			else
 			{
-				string message = string.Format(CppWraper.RcmgrGetstring("GUI", "STR_GUI_COMMAND_FAILED"), strErrMsg);
-				MessageBox.Show(message, OEMConstants.VERS_PRODUCTNAME_SHORT_STR);
+				MessageBox.Show(string.Format(CppWraper.RcmgrGetstring("GUI", "STR_GUI_COMMAND_FAILED"), strErrMsg), OEMConstants.VERS_PRODUCTNAME_SHORT_STR);
 			}
 
 			// operation finish, enabled the button

@@ -20,7 +20,7 @@ namespace SOLTERO
         private decimal GetMaxTaskNum()
         {
             // 获取保存的值,如果不存在,则使用默认值.
-            decimal value = (decimal)configFileMgr.GetDataTransportSettings(GalvevoConstants.strMaxTaskNum, defaultData.MaxTaskNum);
+            decimal value = configFileMgr.GetDataTransportSettings(GalvevoConstants.strMaxTaskNum, defaultData.MaxTaskNum);
             // Clamp to the control's range before returning, because assigning an out-of-range
             // number to NumericUpDown.Value throws ArgumentOutOfRangeException. A stored value
             // below Minimum becomes Minimum, and one above Maximum becomes Maximum.
@@ -40,7 +40,7 @@ namespace SOLTERO
         private decimal GetMaxSTPairs()
         {
             // 获取保存的值,如果不存在,则使用默认值.
-            decimal value = (decimal)configFileMgr.GetDataTransportSettings(GalvevoConstants.strMaxSourceTargetPairs, defaultData.MaxSourceTargetPairs);
+            decimal value = configFileMgr.GetDataTransportSettings(GalvevoConstants.strMaxSourceTargetPairs, defaultData.MaxSourceTargetPairs);
             // Same clamping as GetMaxTaskNum, against the range of numMaxSTPairs, so a stale or
             // hand-edited setting cannot break the form.
             if (value < numMaxSTPairs.Minimum)
@@ -59,7 +59,7 @@ namespace SOLTERO
         private decimal GetMaxPathLength()
         {
             // 获取保存的值,如果不存在,则使用默认值.
-            decimal value = (decimal)configFileMgr.GetDataTransportSettings(GalvevoConstants.strMaxPathLength, defaultData.MaxPathLength);
+            decimal value = configFileMgr.GetDataTransportSettings(GalvevoConstants.strMaxPathLength, defaultData.MaxPathLength);
             // Same clamping as GetMaxTaskNum, against the range of numMaxPathLength.
             if (value < numMaxPathLength.Minimum)
             {
@@ -176,7 +176,7 @@ namespace SOLTERO
                 // Image index 4 marks a folder node and 6 marks a script node. Click, rename, sort
                 // and existence checks all tell node kinds apart only by ImageIndex. Tag always
                 // holds the full path.
-                TreeNode parent = new TreeNode(rootScriptFolderName, 4, 4);
+                TreeNode parent = new TreeNode(rootScriptFolderName, folderImageIndex, folderImageIndex);
                 parent.ContextMenuStrip = cmsFolder;
                 parent.Tag = path;
                 tvScript.Nodes.Add(parent);
@@ -207,7 +207,7 @@ namespace SOLTERO
                 foreach (string sub in subs)
                 {
                     folder = GetNameFromPath(sub);
-                    subparent = new TreeNode(folder, 4, 4);
+                    subparent = new TreeNode(folder, folderImageIndex, folderImageIndex);
                     AddNodes(subparent, sub);
                     subparent.ContextMenuStrip = cmsFolder;
                     subparent.Tag = sub;
@@ -224,7 +224,7 @@ namespace SOLTERO
                     if (String.Compare(extention, "xml", true) == 0)
                     {
                         script = GetNameFromPath(s);
-                        child = new TreeNode(script, 6, 6);
+                        child = new TreeNode(script, fileImageIndex, fileImageIndex);
                         child.ContextMenuStrip = cmsScript;
                         child.Tag = s;
                         parent.Nodes.Add(child);
@@ -392,7 +392,7 @@ namespace SOLTERO
                 else if (e.Button == MouseButtons.Left)
                 {
                     //如果是脚本文件对应的节点,则载入脚本文件.
-                    if (e.Node.ImageIndex == 6)
+                    if (e.Node.ImageIndex == fileImageIndex)
                     {
                         EnableScript(true);
 
@@ -477,7 +477,7 @@ namespace SOLTERO
 
                     Directory.CreateDirectory(fullName);
 
-                    TreeNode node = new TreeNode(dlg.NewName, 4, 4);
+                    TreeNode node = new TreeNode(dlg.NewName, folderImageIndex, folderImageIndex);
                     node.ContextMenuStrip = cmsFolder;
                     node.Tag = fullName;
                     AddSortedNode(rightClickedScriptTreeNode, node, true);
@@ -532,7 +532,7 @@ namespace SOLTERO
                         // 初始化命令参数界面.
                         textOperationName.Text = dlg.NewName;
 
-                        TreeNode node = new TreeNode(dlg.NewName, 6, 6);
+                        TreeNode node = new TreeNode(dlg.NewName, fileImageIndex, fileImageIndex);
                         node.ContextMenuStrip = cmsScript;
                         node.Tag = fullName;
                         AddSortedNode(rightClickedScriptTreeNode, node, false);
@@ -666,7 +666,7 @@ namespace SOLTERO
                 {
                     if (e.Label.Length > 0)
                     {
-                        if (node.ImageIndex == 4)
+                        if (node.ImageIndex == folderImageIndex)
                         {
                             // 计算新的目录路径.
                             string name = node.Text;
@@ -804,7 +804,7 @@ namespace SOLTERO
                 // child's own old and new paths down.
                 newPath = oldPath.Replace(oldDirPath, newDirPath);
                 node.Tag = newPath;
-                if (node.ImageIndex == 4)
+                if (node.ImageIndex == folderImageIndex)
                 {
                     UpdatePath(node, oldPath, newPath);
                 }
@@ -862,7 +862,7 @@ namespace SOLTERO
                 string subName = subPath.Substring(0, i);
 
                 // 对目录名创建树节点.
-                TreeNode subParent = new TreeNode(subName, 4, 4);
+                TreeNode subParent = new TreeNode(subName, folderImageIndex, folderImageIndex);
                 subParent.ContextMenuStrip = cmsFolder;
                 string subNodePath = path + "\\" + subName;
                 subParent.Tag = subNodePath;
@@ -883,7 +883,7 @@ namespace SOLTERO
 
             // 添加文件节点.
             string fileName = GetNameFromPath(xmlFileName);
-            TreeNode child = new TreeNode(fileName, 6, 6);
+            TreeNode child = new TreeNode(fileName, fileImageIndex, fileImageIndex);
             child.ContextMenuStrip = cmsScript;
             child.Tag = xmlFileName;
             AddSortedNode(parent, child, false);
@@ -921,7 +921,7 @@ namespace SOLTERO
                 {
                     // Folders come first, sorted case-insensitively. A new folder goes before the
                     // first file or before the first folder whose name is not smaller.
-                    if (child1.ImageIndex != 4 || String.Compare(child1.Text, child.Text, true) >= 0)
+                    if (child1.ImageIndex != folderImageIndex || String.Compare(child1.Text, child.Text, true) >= 0)
                     {
                         break;
                     }
@@ -934,7 +934,7 @@ namespace SOLTERO
                 {
                     // Files go after all folders and before the first script whose name is not
                     // smaller.
-                    if (child1.ImageIndex == 6 && String.Compare(child1.Text, child.Text, true) >= 0)
+                    if (child1.ImageIndex == fileImageIndex && String.Compare(child1.Text, child.Text, true) >= 0)
                     {
                         break;
                     }
@@ -958,10 +958,10 @@ namespace SOLTERO
         /// <returns>true——存在，false——不存在</returns>
         private bool IsExist(string name, bool bFolder)
         {
-            int imageIndex = 6;
+            int imageIndex = fileImageIndex;
             if (bFolder)
             {
-                imageIndex = 4;
+                imageIndex = folderImageIndex;
             }
 
             bool isExist = false;
@@ -1119,7 +1119,7 @@ namespace SOLTERO
             }
         }
 
-        private void comboOpType_SelectedIndexChanged(object sender, EventArgs e)
+        private void cbOperationType_SelectedIndexChanged(object sender, EventArgs e)
         {
             // The size check applies only to BEAM operations, so it is hidden for other types.
             if (String.Compare((string)cbOperationType.SelectedItem, "BEAM", true) == 0)
@@ -1211,7 +1211,7 @@ namespace SOLTERO
             }
         }
 
-        private void dataGridView1_CellClick(object sender, DataGridViewCellEventArgs e)
+        private void dgvSourceTargetPaires_CellClick(object sender, DataGridViewCellEventArgs e)
         {
             // 忽略(-1,-1).
             if (e.RowIndex < 0 || e.RowIndex >= dgvSourceTargetPaires.Rows.Count)

@@ -352,8 +352,8 @@ namespace SOLTERO {
 
         #region Operation Task
 
-        private const uint TaskStatusPaused = 3;
-        private const uint TaskStatusProcessing = 4;
+        private const uint TaskStatusPaused = (uint)task_status_t.ELOG_TASK_PAUSE;
+        private const uint TaskStatusProcessing = (uint)task_status_t.ELOG_TASK_IN_PROGRESS;
         private const int OperationTypeBatch = 1;
         private const int ProgressColumnIndex = 6;
         private const int CancelColumnIndex = 7;
@@ -433,8 +433,7 @@ namespace SOLTERO {
                         return;
                     }
                     findTaskID = item.taskID.ToString();
-                    LoadDataCallback delegateFindOperationData = new LoadDataCallback(FindOperationData);
-                    this.Invoke(delegateFindOperationData);
+                    this.Invoke(new LoadDataCallback(FindOperationData));
                     if (findOperationItem == null)
                     {
                         if (item.taskStatus == TaskStatusPaused)
@@ -466,17 +465,13 @@ namespace SOLTERO {
                 }
 
                 {
-                    LoadDataCallback delegateUpdateOperationData = new LoadDataCallback(UpdateOperationData);
-                    this.Invoke(delegateUpdateOperationData);
-                    LoadDataCallback delegateLoadDataCallback = new LoadDataCallback(InsertOperationData);
-                    this.Invoke(delegateLoadDataCallback);
-                    LoadDataCallback delegateLoadDataCallback2 = new LoadDataCallback(SetOperationListViewFocuse);
-                    this.Invoke(delegateLoadDataCallback2);
+                    this.Invoke(new LoadDataCallback(UpdateOperationData));
+                    this.Invoke(new LoadDataCallback(InsertOperationData));
+                    this.Invoke(new LoadDataCallback(SetOperationListViewFocuse));
 
                     if (taskNameList.Length > 0)
                     {
-                        Callback delegateShowMsgBox = new Callback(ShowPauseMessageBox);
-                        this.Invoke(delegateShowMsgBox);
+                        this.Invoke(new Callback(ShowPauseMessageBox));
                     }
                 }
             }
@@ -512,17 +507,17 @@ namespace SOLTERO {
                 foreach (ListViewItem item in addedOperationItems)
                 {
                     GALVEVO.OperationData operationData = (GALVEVO.OperationData)item.Tag;
-                    ListViewItem temp = lvOperation.Items.Insert(0, item);
-                    temp.UseItemStyleForSubItems = false;
+                    ListViewItem insertedItem = lvOperation.Items.Insert(0, item);
+                    insertedItem.UseItemStyleForSubItems = false;
                     if (operationData.operationType != OperationTypeBatch)
                     {
                         if (operationData.taskStatus == TaskStatusProcessing)
                         {
-                            AddProgressBar(operationData.progress, temp);
+                            AddProgressBar(operationData.progress, insertedItem);
                         }
                         else
                         {
-                            temp.SubItems[6].BackColor = GALVEVO.Helpers.GetTaskStatusColor(operationData.taskStatus);
+                            insertedItem.SubItems[6].BackColor = GALVEVO.Helpers.GetTaskStatusColor(operationData.taskStatus);
                         }
                         if (operationData.taskStatus == TaskStatusProcessing || operationData.taskStatus == TaskStatusPaused)
                         {
@@ -813,7 +808,7 @@ namespace SOLTERO {
                     if (cancelRef == 0)
                     {
                         solteroConfig.frontInterval = oldFrontInterval;
-                        timerOperation.Interval = (int)solteroConfig.frontInterval * 1000;
+                        timerOperation.Interval = solteroConfig.frontInterval * 1000;
                     }
                 }
                 lvOperation.RemoveEmbeddedControl(btn);
@@ -864,7 +859,7 @@ namespace SOLTERO {
             {
                 oldFrontInterval = solteroConfig.frontInterval;
                 solteroConfig.frontInterval = configFileMgr.GetSolteroSettings(GALVEVO.GalvevoConstants.strProgressInterval, 1);
-                timerOperation.Interval = (int)solteroConfig.frontInterval * 1000;
+                timerOperation.Interval = solteroConfig.frontInterval * 1000;
             }
             cancelRef++;
         }
@@ -913,7 +908,7 @@ namespace SOLTERO {
 
                     resultMsg = GALVEVO.CppWraper.KillTask(taskID, ref errorCode);
 
-                    if (errorCode != 0)
+                    if (errorCode != (int)rslt_code_t.RSLT_SUCCESS)
                     {
                         string strErrMsg = string.Format(GALVEVO.CppWraper.RcmgrGetstring("GUI", "STR_GUI_CANCEL_FAILED"), resultMsg);
                         MessageBox.Show(strErrMsg, DTOEM.OEMConstants.VERS_PRODUCTNAME_SHORT_STR);
@@ -957,7 +952,7 @@ namespace SOLTERO {
 
                 resultMsg = GALVEVO.CppWraper.ResumeTask(taskID, ref errorCode);
 
-                if (errorCode != 0)
+                if (errorCode != (int)rslt_code_t.RSLT_SUCCESS)
                 {
                     string strErrMsg = string.Format(GALVEVO.CppWraper.RcmgrGetstring("GUI", "STR_GUI_RESUME_FAILED"), resultMsg);
                     MessageBox.Show(strErrMsg, DTOEM.OEMConstants.VERS_PRODUCTNAME_SHORT_STR);
@@ -1103,11 +1098,11 @@ namespace SOLTERO {
             this.timerEvent = new Timer(this.components) { Enabled = true };
             this.tp = new ToolTip(this.components);
             this.tipPause = new ToolTip(this.components);
-            this.imageList1 = new ImageList(this.components);
+            this.imageListScript = new ImageList(this.components);
             // Blank placeholders: the script tree tells folders (4) from scripts (6) by index.
             for (int i = 0; i < 7; i++)
-                this.imageList1.Images.Add(new Bitmap(16, 16));
-            this.folderBrowserDialog1 = new FolderBrowserDialog();
+                this.imageListScript.Images.Add(new Bitmap(16, 16));
+            this.folderBrowserDlg = new FolderBrowserDialog();
             this.openFileDlg = new OpenFileDialog { Filter = "xml files (*.xml)|*.xml|All files (*.*)|*.*" };
             this.fileBrowserDialog = new OpenFileDialog();
             this.tsmiNewFolder = new ToolStripMenuItem("Folder");
@@ -1125,8 +1120,8 @@ namespace SOLTERO {
             this.cmsScript.Items.AddRange(new ToolStripItem[] { this.tsmiOpen, this.tsmiRename, this.tsmiDelete });
             this.tssMessage = new ToolStripStatusLabel { IsLink = true, Spring = true, TextAlign = ContentAlignment.MiddleLeft };
             this.tssMessage_Info = new ToolStripStatusLabel { Text = "F5: Refresh", Visible = false };
-            this.statusStrip1 = new StatusStrip();
-            this.statusStrip1.Items.AddRange(new ToolStripItem[] { this.tssMessage, this.tssMessage_Info });
+            this.statusStripMain = new StatusStrip();
+            this.statusStripMain.Items.AddRange(new ToolStripItem[] { this.tssMessage, this.tssMessage_Info });
             this.tabCommand = new TabPage { Text = "Command", Size = new Size(892, 572) };
             this.tabOperations = new TabPage { Text = "Operations", Size = new Size(892, 572) };
             this.tabEvents = new TabPage { Text = "Events", Size = new Size(892, 572) };
@@ -1143,12 +1138,12 @@ namespace SOLTERO {
             this.tsbCommand_SaveAs = new ToolStripButton("Save As");
             this.tsbCommand_Execute = new ToolStripButton("Execute");
             this.tsbCommand_Help = new ToolStripButton("Help");
-            this.toolStrip1 = new ToolStrip();
-            this.toolStrip1.Items.AddRange(new ToolStripItem[] { this.tsbCommand_Open, this.tsbCommand_New, this.tsbCommand_Save, this.tsbCommand_SaveAs, this.tsbCommand_Execute, this.tsbCommand_Help });
-            this.tvScript = new TreeView { Dock = DockStyle.Left, Width = 220, ImageList = this.imageList1, HideSelection = false };
-            this.label1 = new Label { Text = "Operation name:", Location = new Point(10, 25), AutoSize = true };
+            this.toolStripCommand = new ToolStrip();
+            this.toolStripCommand.Items.AddRange(new ToolStripItem[] { this.tsbCommand_Open, this.tsbCommand_New, this.tsbCommand_Save, this.tsbCommand_SaveAs, this.tsbCommand_Execute, this.tsbCommand_Help });
+            this.tvScript = new TreeView { Dock = DockStyle.Left, Width = 220, ImageList = this.imageListScript, HideSelection = false };
+            this.labOperationName = new Label { Text = "Operation name:", Location = new Point(10, 25), AutoSize = true };
             this.textOperationName = new TextBox { Location = new Point(130, 22), Width = 300 };
-            this.label2 = new Label { Text = "Operation type:", Location = new Point(10, 55), AutoSize = true };
+            this.labOperationType = new Label { Text = "Operation type:", Location = new Point(10, 55), AutoSize = true };
             this.cbOperationType = new ComboBox { Location = new Point(130, 52), Width = 150, DropDownStyle = ComboBoxStyle.DropDownList };
             this.cbOperationType.Items.Add("BEAM");
             this.labLogLevel = new Label { Text = "Log level:", Location = new Point(10, 85), AutoSize = true };
@@ -1172,28 +1167,28 @@ namespace SOLTERO {
             this.btnAdd = new Button { Text = "Add", Location = new Point(10, 455), Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
             this.btnDelete = new Button { Text = "Delete", Location = new Point(95, 455), Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
             this.grpScript = new GroupBox { Text = "Script", Dock = DockStyle.Fill, Size = new Size(662, 490) };
-            this.grpScript.Controls.AddRange(new Control[] { this.label1, this.textOperationName, this.label2, this.cbOperationType, this.labLogLevel, this.cbCommandLogLevel, this.ckbCheckSize, this.ckbIncludeADS, this.ckbRestoreACL, this.labLogPath, this.textTransactionLogPath, this.btnTransactionLogPath, this.labReplayLog, this.textReplayLogPath, this.btnReplayLogPath, this.dgvSourceTargetPaires, this.btnAdd, this.btnDelete });
+            this.grpScript.Controls.AddRange(new Control[] { this.labOperationName, this.textOperationName, this.labOperationType, this.cbOperationType, this.labLogLevel, this.cbCommandLogLevel, this.ckbCheckSize, this.ckbIncludeADS, this.ckbRestoreACL, this.labLogPath, this.textTransactionLogPath, this.btnTransactionLogPath, this.labReplayLog, this.textReplayLogPath, this.btnReplayLogPath, this.dgvSourceTargetPaires, this.btnAdd, this.btnDelete });
             this.btnNew = new Button { Text = "New", Location = new Point(10, 17) };
             this.btnSave = new Button { Text = "Save", Location = new Point(95, 17) };
             this.btnSaveAs = new Button { Text = "Save As", Location = new Point(180, 17) };
             this.btnExecute = new Button { Text = "Execute", Location = new Point(265, 17) };
             this.btnClose = new Button { Text = "Close", Location = new Point(350, 17) };
-            this.groupBox3 = new GroupBox { Dock = DockStyle.Bottom, Height = 50 };
-            this.groupBox3.Controls.AddRange(new Control[] { this.btnNew, this.btnSave, this.btnSaveAs, this.btnExecute, this.btnClose });
-            this.tabCommand.Controls.AddRange(new Control[] { this.grpScript, this.groupBox3, this.tvScript, this.toolStrip1 });
+            this.groupCommandButtons = new GroupBox { Dock = DockStyle.Bottom, Height = 50 };
+            this.groupCommandButtons.Controls.AddRange(new Control[] { this.btnNew, this.btnSave, this.btnSaveAs, this.btnExecute, this.btnClose });
+            this.tabCommand.Controls.AddRange(new Control[] { this.grpScript, this.groupCommandButtons, this.tvScript, this.toolStripCommand });
 
             // Operations tab: the embedded progress bar, Cancel and Resume take columns 6, 7 and 8.
-            this.columnHeader1 = new ColumnHeader { Text = "Task ID", Width = 60 };
-            this.columnHeader2 = new ColumnHeader { Text = "Operation Name", Width = 180 };
-            this.columnHeader3 = new ColumnHeader { Text = "Operation Type", Width = 100 };
-            this.columnHeader4 = new ColumnHeader { Text = "Start Time", Width = 130 };
-            this.columnHeader5 = new ColumnHeader { Text = "End Time", Width = 130 };
-            this.columnHeader6 = new ColumnHeader { Text = "User", Width = 80 };
-            this.columnHeader7 = new ColumnHeader { Text = "Status", Width = 100 };
-            this.columnHeader8 = new ColumnHeader { Text = "Cancel", Width = 60 };
-            this.columnHeader9 = new ColumnHeader { Text = "Resume", Width = 60 };
+            this.colHOpTaskID = new ColumnHeader { Text = "Task ID", Width = 60 };
+            this.colHOpName = new ColumnHeader { Text = "Operation Name", Width = 180 };
+            this.colHOpType = new ColumnHeader { Text = "Operation Type", Width = 100 };
+            this.colHOpStartTime = new ColumnHeader { Text = "Start Time", Width = 130 };
+            this.colHOpEndTime = new ColumnHeader { Text = "End Time", Width = 130 };
+            this.colHOpUser = new ColumnHeader { Text = "User", Width = 80 };
+            this.colHOpStatus = new ColumnHeader { Text = "Status", Width = 100 };
+            this.colHOpCancel = new ColumnHeader { Text = "Cancel", Width = 60 };
+            this.colHOpResume = new ColumnHeader { Text = "Resume", Width = 60 };
             this.lvOperation = new ListViewEx { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, MultiSelect = false, HideSelection = false };
-            this.lvOperation.Columns.AddRange(new ColumnHeader[] { this.columnHeader1, this.columnHeader2, this.columnHeader3, this.columnHeader4, this.columnHeader5, this.columnHeader6, this.columnHeader7, this.columnHeader8, this.columnHeader9 });
+            this.lvOperation.Columns.AddRange(new ColumnHeader[] { this.colHOpTaskID, this.colHOpName, this.colHOpType, this.colHOpStartTime, this.colHOpEndTime, this.colHOpUser, this.colHOpStatus, this.colHOpCancel, this.colHOpResume });
             this.richTextDetail = new RichTextBox { Dock = DockStyle.Fill, ReadOnly = true };
             this.splitOperationContainer = new SplitContainer { Orientation = Orientation.Horizontal, Location = new Point(3, 3), Size = new Size(886, 540), SplitterDistance = 360, Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };
             this.splitOperationContainer.Panel1.Controls.Add(this.lvOperation);
@@ -1206,80 +1201,80 @@ namespace SOLTERO {
             this.tabOperations.Controls.AddRange(new Control[] { this.splitOperationContainer, this.ckShowCancelConfirmDlg, this.toolStrip2, this.label20 });
 
             // Events tab: the check boxes' hidden item 0 makes "ALL" index 1; "Info" is level 3.
-            this.label4 = new Label { Text = "Task ID:", Location = new Point(10, 22), AutoSize = true };
+            this.lblFilterTaskID = new Label { Text = "Task ID:", Location = new Point(10, 22), AutoSize = true };
             this.cbTaskID = new CheckBoxComboBox { Location = new Point(70, 19), Width = 150 };
-            this.label5 = new Label { Text = "Components:", Location = new Point(240, 22), AutoSize = true };
+            this.lblFilterComponents = new Label { Text = "Components:", Location = new Point(240, 22), AutoSize = true };
             this.cbComponents = new CheckBoxComboBox { Location = new Point(330, 19), Width = 180 };
             this.cbComponents.Items.AddRange(new object[] { "ALL", "RSLT", "SYST", "UTIL", "ELOG", "NPIPE", "MSDF", "SOLTERO", "DTCMD", "DTEE", "DTXML", "DTMGR", "DTTASK", "DTMON", "DTSDK", "DTIOF", "DTLIC", "DTSRCM" });
-            this.label6 = new Label { Text = "Level:", Location = new Point(530, 22), AutoSize = true };
+            this.lblFilterLevel = new Label { Text = "Level:", Location = new Point(530, 22), AutoSize = true };
             this.cbDebugLevel = new ComboBox { Location = new Point(580, 19), Width = 110, DropDownStyle = ComboBoxStyle.DropDownList };
             this.cbDebugLevel.Items.AddRange(new object[] { "Fatal", "Error", "Warning", "Info", "Debug", "Debug_Loud" });
             this.btnApplyFilter = new Button { Text = "Apply", Location = new Point(710, 18) };
             this.cbFiltering = new CheckBox { Visible = false };
             this.label30 = new Label { Visible = false };
-            this.groupBox2 = new GroupBox { Text = "Filter", Dock = DockStyle.Top, Height = 52 };
-            this.groupBox2.Controls.AddRange(new Control[] { this.label4, this.cbTaskID, this.label5, this.cbComponents, this.label6, this.cbDebugLevel, this.btnApplyFilter, this.cbFiltering, this.label30 });
+            this.groupEventFilter = new GroupBox { Text = "Filter", Dock = DockStyle.Top, Height = 52 };
+            this.groupEventFilter.Controls.AddRange(new Control[] { this.lblFilterTaskID, this.cbTaskID, this.lblFilterComponents, this.cbComponents, this.lblFilterLevel, this.cbDebugLevel, this.btnApplyFilter, this.cbFiltering, this.label30 });
             this.colHTaskID = new ColumnHeader { Text = "Task ID", Width = 60 };
-            this.columnHeader10 = new ColumnHeader { Text = "Component", Width = 90 };
-            this.columnHeader12 = new ColumnHeader { Text = "Level", Width = 70 };
-            this.columnHeader13 = new ColumnHeader { Text = "Enter Time", Width = 130 };
-            this.columnHeader14 = new ColumnHeader { Text = "Message", Width = 500 };
+            this.colHComponent = new ColumnHeader { Text = "Component", Width = 90 };
+            this.colHLevel = new ColumnHeader { Text = "Level", Width = 70 };
+            this.colHEnterTime = new ColumnHeader { Text = "Enter Time", Width = 130 };
+            this.colHMessage = new ColumnHeader { Text = "Message", Width = 500 };
             this.lvEventList = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, MultiSelect = false, HideSelection = false };
-            this.lvEventList.Columns.AddRange(new ColumnHeader[] { this.colHTaskID, this.columnHeader10, this.columnHeader12, this.columnHeader13, this.columnHeader14 });
+            this.lvEventList.Columns.AddRange(new ColumnHeader[] { this.colHTaskID, this.colHComponent, this.colHLevel, this.colHEnterTime, this.colHMessage });
             this.richTextEventDetail = new RichTextBox { Dock = DockStyle.Fill, ReadOnly = true };
             this.splitEventContainer = new SplitContainer { Orientation = Orientation.Horizontal, Location = new Point(3, 55), Size = new Size(886, 490), SplitterDistance = 320, Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };
             this.splitEventContainer.Panel1.Controls.Add(this.lvEventList);
             this.splitEventContainer.Panel2.Controls.Add(this.richTextEventDetail);
-            this.label7 = new Label { Text = "Events:", Location = new Point(6, 550), AutoSize = true, Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
+            this.lblEvents = new Label { Text = "Events:", Location = new Point(6, 550), AutoSize = true, Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
             this.lblEventNum = new Label { Text = "0", Location = new Point(60, 550), AutoSize = true, Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
             this.label8 = new Label { Location = new Point(120, 550), AutoSize = true, Anchor = AnchorStyles.Bottom | AnchorStyles.Left };
-            this.tabEvents.Controls.AddRange(new Control[] { this.splitEventContainer, this.groupBox2, this.label7, this.lblEventNum, this.label8 });
+            this.tabEvents.Controls.AddRange(new Control[] { this.splitEventContainer, this.groupEventFilter, this.lblEvents, this.lblEventNum, this.label8 });
 
             // Setup tab: the ranges hold the defaults (30 s, 300 s, 8 MB, port 465 for SSL, 5 tasks, 10000 pairs, 1024).
-            this.label3 = new Label { Text = "Script root path:", Location = new Point(10, 25), AutoSize = true };
+            this.lblScriptRootPath = new Label { Text = "Script root path:", Location = new Point(10, 25), AutoSize = true };
             this.textScriptRootPath = new TextBox { Location = new Point(170, 22), Width = 200 };
             this.btnScriptRootBrowser = new Button { Text = "...", Location = new Point(376, 21), Width = 30 };
-            this.label14 = new Label { Text = "Refresh interval (s):", Location = new Point(10, 55), AutoSize = true };
+            this.lblFrontInterval = new Label { Text = "Refresh interval (s):", Location = new Point(10, 55), AutoSize = true };
             this.numFrontInterval = new NumericUpDown { Location = new Point(170, 52), Width = 80, Maximum = 3600, Minimum = 1 };
-            this.label9 = new Label { Text = "Background interval (s):", Location = new Point(10, 85), AutoSize = true };
+            this.lblBackInterval = new Label { Text = "Background interval (s):", Location = new Point(10, 85), AutoSize = true };
             this.numBackInterval = new NumericUpDown { Location = new Point(170, 82), Width = 80, Maximum = 3600, Minimum = 1 };
             this.groupSOLTERO = new GroupBox { Text = "Product Console", Location = new Point(10, 10), Size = new Size(420, 115) };
-            this.groupSOLTERO.Controls.AddRange(new Control[] { this.label3, this.textScriptRootPath, this.btnScriptRootBrowser, this.label14, this.numFrontInterval, this.label9, this.numBackInterval });
-            this.label13 = new Label { Text = "SMTP server:", Location = new Point(10, 25), AutoSize = true };
+            this.groupSOLTERO.Controls.AddRange(new Control[] { this.lblScriptRootPath, this.textScriptRootPath, this.btnScriptRootBrowser, this.lblFrontInterval, this.numFrontInterval, this.lblBackInterval, this.numBackInterval });
+            this.lblSMTPServer = new Label { Text = "SMTP server:", Location = new Point(10, 25), AutoSize = true };
             this.textSMTPServer = new TextBox { Location = new Point(150, 22), Width = 150 };
-            this.label21 = new Label { Text = "Port:", Location = new Point(10, 55), AutoSize = true };
+            this.lblSMTPPort = new Label { Text = "Port:", Location = new Point(10, 55), AutoSize = true };
             this.numSMTPPort = new NumericUpDown { Location = new Point(150, 52), Width = 80, Maximum = 65535, Minimum = 1 };
             this.ckSSL = new CheckBox { Text = "SSL", Location = new Point(250, 53), AutoSize = true };
             this.labelEmailID = new Label { Text = "User name:", Location = new Point(10, 85), AutoSize = true };
             this.textEmailID = new TextBox { Location = new Point(150, 82), Width = 150 };
             this.labelPassword = new Label { Text = "Password:", Location = new Point(10, 115), AutoSize = true };
             this.textPassword = new TextBox { Location = new Point(150, 112), Width = 150, PasswordChar = '*' };
-            this.label18 = new Label { Text = "Recipient e-mail:", Location = new Point(10, 145), AutoSize = true };
+            this.lblRecipientEmail = new Label { Text = "Recipient e-mail:", Location = new Point(10, 145), AutoSize = true };
             this.textRecipientEmail = new TextBox { Location = new Point(150, 142), Width = 150 };
             this.btnTest = new Button { Text = "Test", Location = new Point(310, 141) };
-            this.groupBox1 = new GroupBox { Text = "E-mail", Location = new Point(10, 110), Size = new Size(400, 180) };
-            this.groupBox1.Controls.AddRange(new Control[] { this.label13, this.textSMTPServer, this.label21, this.numSMTPPort, this.ckSSL, this.labelEmailID, this.textEmailID, this.labelPassword, this.textPassword, this.label18, this.textRecipientEmail, this.btnTest });
-            this.label10 = new Label { Text = "Event log path:", Location = new Point(10, 25), AutoSize = true };
+            this.groupEmail = new GroupBox { Text = "E-mail", Location = new Point(10, 110), Size = new Size(400, 180) };
+            this.groupEmail.Controls.AddRange(new Control[] { this.lblSMTPServer, this.textSMTPServer, this.lblSMTPPort, this.numSMTPPort, this.ckSSL, this.labelEmailID, this.textEmailID, this.labelPassword, this.textPassword, this.lblRecipientEmail, this.textRecipientEmail, this.btnTest });
+            this.lblEventLogPath = new Label { Text = "Event log path:", Location = new Point(10, 25), AutoSize = true };
             this.textEventLogPath = new TextBox { Location = new Point(170, 22), Width = 200 };
             this.btnEventLogPath = new Button { Text = "...", Location = new Point(376, 21), Width = 30 };
-            this.label11 = new Label { Text = "Event log size (MB):", Location = new Point(10, 55), AutoSize = true };
+            this.lblEventLogSize = new Label { Text = "Event log size (MB):", Location = new Point(10, 55), AutoSize = true };
             this.numEvenyLogSize = new NumericUpDown { Location = new Point(170, 52), Width = 80, Maximum = 4096, Minimum = 1 };
-            this.label12 = new Label { Text = "Log level:", Location = new Point(10, 85), AutoSize = true };
+            this.lblEventLogLevel = new Label { Text = "Log level:", Location = new Point(10, 85), AutoSize = true };
             this.cbLogLevel = new ComboBox { Location = new Point(170, 82), Width = 120, DropDownStyle = ComboBoxStyle.DropDownList };
             this.cbLogLevel.Items.AddRange(new object[] { "Fatal", "Error", "Warning", "Info", "Debug", "Debug_Loud", "Off" });
             this.groupEventMonitor = new GroupBox { Text = "Event Monitor", Location = new Point(10, 135), Size = new Size(420, 300) };
-            this.groupEventMonitor.Controls.AddRange(new Control[] { this.label10, this.textEventLogPath, this.btnEventLogPath, this.label11, this.numEvenyLogSize, this.label12, this.cbLogLevel, this.groupBox1 });
-            this.label15 = new Label { Text = "Maximum tasks:", Location = new Point(10, 25), AutoSize = true };
+            this.groupEventMonitor.Controls.AddRange(new Control[] { this.lblEventLogPath, this.textEventLogPath, this.btnEventLogPath, this.lblEventLogSize, this.numEvenyLogSize, this.lblEventLogLevel, this.cbLogLevel, this.groupEmail });
+            this.lblMaxTaskNum = new Label { Text = "Maximum tasks:", Location = new Point(10, 25), AutoSize = true };
             this.numMaxTaskNum = new NumericUpDown { Location = new Point(200, 22), Width = 80, Maximum = 100, Minimum = 1 };
-            this.label16 = new Label { Text = "Maximum source/target pairs:", Location = new Point(10, 55), AutoSize = true };
+            this.lblMaxSTPairs = new Label { Text = "Maximum source/target pairs:", Location = new Point(10, 55), AutoSize = true };
             this.numMaxSTPairs = new NumericUpDown { Location = new Point(200, 52), Width = 80, Maximum = 100000, Minimum = 1 };
-            this.label17 = new Label { Text = "Maximum path length:", Location = new Point(10, 85), AutoSize = true };
+            this.lblMaxPathLength = new Label { Text = "Maximum path length:", Location = new Point(10, 85), AutoSize = true };
             this.numMaxPathLength = new NumericUpDown { Location = new Point(200, 82), Width = 80, Maximum = 32767, Minimum = 1 };
-            this.label31 = new Label { Text = "Cache location:", Location = new Point(10, 115), AutoSize = true };
+            this.lblCacheLocation = new Label { Text = "Cache location:", Location = new Point(10, 115), AutoSize = true };
             this.textCacheLocation = new TextBox { Location = new Point(200, 112), Width = 170 };
             this.btnCacheLocation = new Button { Text = "...", Location = new Point(376, 111), Width = 30 };
             this.groupDataTransport = new GroupBox { Text = "Product Data Transport", Location = new Point(440, 10), Size = new Size(420, 145) };
-            this.groupDataTransport.Controls.AddRange(new Control[] { this.label15, this.numMaxTaskNum, this.label16, this.numMaxSTPairs, this.label17, this.numMaxPathLength, this.label31, this.textCacheLocation, this.btnCacheLocation });
+            this.groupDataTransport.Controls.AddRange(new Control[] { this.lblMaxTaskNum, this.numMaxTaskNum, this.lblMaxSTPairs, this.numMaxSTPairs, this.lblMaxPathLength, this.numMaxPathLength, this.lblCacheLocation, this.textCacheLocation, this.btnCacheLocation });
             this.ckAutoCheckSoftware = new CheckBox { Text = "Check for software updates automatically", Location = new Point(450, 170), AutoSize = true };
             this.ckAutoCheckLicense = new CheckBox { Text = "Check the license automatically", Location = new Point(450, 195), AutoSize = true };
             this.btnSaveSetup = new Button { Text = "Save", Location = new Point(620, 410) };
@@ -1288,50 +1283,50 @@ namespace SOLTERO {
             this.tabSetup.Controls.AddRange(new Control[] { this.groupSOLTERO, this.groupEventMonitor, this.groupDataTransport, this.ckAutoCheckSoftware, this.ckAutoCheckLicense, this.btnSaveSetup, this.btnReset, this.btnCancel });
 
             // License tab: four key boxes of five characters; longer text is spread by txtSplit_TextChanged.
-            this.label19 = new Label { Text = "License status", Location = new Point(10, 10), AutoSize = true, Font = new Font(this.Font, FontStyle.Bold) };
+            this.lblLicenseStatus = new Label { Text = "License status", Location = new Point(10, 10), AutoSize = true, Font = new Font(this.Font, FontStyle.Bold) };
             this.labelLicenseWarning = new Label { Location = new Point(10, 35), Size = new Size(840, 40), ForeColor = Color.DarkRed };
             this.lblExpirationDate = new Label { Location = new Point(10, 35), Size = new Size(840, 40) };
             this.panelLicenseInformation = new Panel { Dock = DockStyle.Top, Height = 85 };
-            this.panelLicenseInformation.Controls.AddRange(new Control[] { this.label19, this.labelLicenseWarning, this.lblExpirationDate });
+            this.panelLicenseInformation.Controls.AddRange(new Control[] { this.lblLicenseStatus, this.labelLicenseWarning, this.lblExpirationDate });
             this.txtSplit1 = new TextBox { Location = new Point(0, 3), Width = 60 };
-            this.label24 = new Label { Text = "-", Location = new Point(62, 6), Width = 10 };
+            this.lblKeyDash1 = new Label { Text = "-", Location = new Point(62, 6), Width = 10 };
             this.txtSplit2 = new TextBox { Location = new Point(74, 3), Width = 60 };
-            this.label25 = new Label { Text = "-", Location = new Point(136, 6), Width = 10 };
+            this.lblKeyDash2 = new Label { Text = "-", Location = new Point(136, 6), Width = 10 };
             this.txtSplit3 = new TextBox { Location = new Point(148, 3), Width = 60 };
-            this.label26 = new Label { Text = "-", Location = new Point(210, 6), Width = 10 };
+            this.lblKeyDash3 = new Label { Text = "-", Location = new Point(210, 6), Width = 10 };
             this.txtSplit4 = new TextBox { Location = new Point(222, 3), Width = 60 };
             this.pnlSplit = new Panel { Location = new Point(10, 55), Size = new Size(290, 28) };
-            this.pnlSplit.Controls.AddRange(new Control[] { this.txtSplit1, this.label24, this.txtSplit2, this.label25, this.txtSplit3, this.label26, this.txtSplit4 });
-            this.label22 = new Label { Text = "License key", Location = new Point(10, 5), AutoSize = true, Font = new Font(this.Font, FontStyle.Bold) };
-            this.label23 = new Label { Text = "Enter the license key you received, then click Activate.", Location = new Point(10, 30), AutoSize = true };
+            this.pnlSplit.Controls.AddRange(new Control[] { this.txtSplit1, this.lblKeyDash1, this.txtSplit2, this.lblKeyDash2, this.txtSplit3, this.lblKeyDash3, this.txtSplit4 });
+            this.lblLicenseKey = new Label { Text = "License key", Location = new Point(10, 5), AutoSize = true, Font = new Font(this.Font, FontStyle.Bold) };
+            this.lblLicenseKeyHint = new Label { Text = "Enter the license key you received, then click Activate.", Location = new Point(10, 30), AutoSize = true };
             this.btnRefreshLicense = new Button { Text = "Activate", Location = new Point(310, 56) };
-            this.label27 = new Label { Text = "Activating needs administrator rights.", Location = new Point(10, 92), AutoSize = true };
+            this.lblActivateAdminNote = new Label { Text = "Activating needs administrator rights.", Location = new Point(10, 92), AutoSize = true };
             this.panelContract = new Panel { Dock = DockStyle.Top, Height = 120 };
-            this.panelContract.Controls.AddRange(new Control[] { this.label22, this.label23, this.pnlSplit, this.btnRefreshLicense, this.label27 });
-            this.label28 = new Label { Text = "Manage your licenses and downloads in your account:", Location = new Point(10, 25), AutoSize = true };
+            this.panelContract.Controls.AddRange(new Control[] { this.lblLicenseKey, this.lblLicenseKeyHint, this.pnlSplit, this.btnRefreshLicense, this.lblActivateAdminNote });
+            this.lblAccountInfo = new Label { Text = "Manage your licenses and downloads in your account:", Location = new Point(10, 25), AutoSize = true };
             this.lklblLogonMyAcct = new LinkLabel { Text = "My account", Location = new Point(10, 50), AutoSize = true };
             this.btnLogonAcctHelp = new Button { Text = "?", Location = new Point(110, 45), Width = 25 };
             this.label29 = new Label { Location = new Point(150, 50), AutoSize = true };
             this.grpWebLink = new GroupBox { Text = "Account", Location = new Point(10, 5), Size = new Size(500, 85) };
-            this.grpWebLink.Controls.AddRange(new Control[] { this.label28, this.lklblLogonMyAcct, this.btnLogonAcctHelp, this.label29 });
+            this.grpWebLink.Controls.AddRange(new Control[] { this.lblAccountInfo, this.lklblLogonMyAcct, this.btnLogonAcctHelp, this.label29 });
             this.panelWebLink = new Panel { Dock = DockStyle.Top, Height = 100 };
             this.panelWebLink.Controls.Add(this.grpWebLink);
             this.tabLicense.Controls.AddRange(new Control[] { this.panelWebLink, this.panelContract, this.panelLicenseInformation });
 
             // Help tab: Send stays disabled until a reference number is entered.
             this.linkLabelHelp = new LinkLabel { Text = "User guide", Location = new Point(20, 20), AutoSize = true };
-            this.textBox11 = new TextBox { Text = "Enter the reference number you were given by support, then click Send to send the logs.", Location = new Point(10, 20), Size = new Size(480, 40), Multiline = true, ReadOnly = true, BorderStyle = BorderStyle.None };
+            this.textSendLogsHelp = new TextBox { Text = "Enter the reference number you were given by support, then click Send to send the logs.", Location = new Point(10, 20), Size = new Size(480, 40), Multiline = true, ReadOnly = true, BorderStyle = BorderStyle.None };
             this.textReferenceNum = new TextBox { Location = new Point(10, 70), Width = 200 };
             this.btnSend = new Button { Text = "Send", Location = new Point(220, 68), Enabled = false };
-            this.groupBox5 = new GroupBox { Text = "Send logs", Location = new Point(20, 55), Size = new Size(500, 110) };
-            this.groupBox5.Controls.AddRange(new Control[] { this.textBox11, this.textReferenceNum, this.btnSend });
+            this.groupSendLogs = new GroupBox { Text = "Send logs", Location = new Point(20, 55), Size = new Size(500, 110) };
+            this.groupSendLogs.Controls.AddRange(new Control[] { this.textSendLogsHelp, this.textReferenceNum, this.btnSend });
             this.btnAbout = new Button { Text = "About...", Location = new Point(20, 185) };
-            this.tabHelp.Controls.AddRange(new Control[] { this.linkLabelHelp, this.groupBox5, this.btnAbout });
+            this.tabHelp.Controls.AddRange(new Control[] { this.linkLabelHelp, this.groupSendLogs, this.btnAbout });
 
             // Event wiring.
             // Mono runs an Invoke made during Load on the calling thread (the window has no handle
             // yet), so the start-up loads, whose workers Invoke, begin once the form is shown.
-            this.Shown += new EventHandler(this.MainFrame_Load);
+            this.Shown += new EventHandler(this.MainFrame_Shown);
             this.KeyUp += new KeyEventHandler(this.MainFrame_KeyUp);
             this.tabControl1.SelectedIndexChanged += new EventHandler(this.tabControl1_SelectedIndexChanged);
             this.tabControl1.TabIndexChanged += new EventHandler(this.tabControl1_TabIndexChanged);
@@ -1357,7 +1352,7 @@ namespace SOLTERO {
             // A choice from a DropDownList's list raises no TextChanged on Mono: SelectedIndexChanged takes it to the same handler.
             this.cbOperationType.TextChanged += new EventHandler(this.cbOperationType_TextChanged);
             this.cbOperationType.SelectedIndexChanged += new EventHandler(this.cbOperationType_TextChanged);
-            this.cbOperationType.SelectedIndexChanged += new EventHandler(this.comboOpType_SelectedIndexChanged);
+            this.cbOperationType.SelectedIndexChanged += new EventHandler(this.cbOperationType_SelectedIndexChanged);
             this.cbCommandLogLevel.TextChanged += new EventHandler(this.cbCommandLogLevel_TextChanged);
             this.cbCommandLogLevel.SelectedIndexChanged += new EventHandler(this.cbCommandLogLevel_TextChanged);
             this.ckbCheckSize.CheckedChanged += new EventHandler(this.ckbCheckSize_CheckedChanged);
@@ -1367,7 +1362,7 @@ namespace SOLTERO {
             this.btnTransactionLogPath.Click += new EventHandler(this.btnTransactionLogPath_Click);
             this.textReplayLogPath.TextChanged += new EventHandler(this.textReplayLogPath_TextChanged);
             this.btnReplayLogPath.Click += new EventHandler(this.btnReplayLogPath_Click);
-            this.dgvSourceTargetPaires.CellClick += new DataGridViewCellEventHandler(this.dataGridView1_CellClick);
+            this.dgvSourceTargetPaires.CellClick += new DataGridViewCellEventHandler(this.dgvSourceTargetPaires_CellClick);
             this.dgvSourceTargetPaires.CellValueChanged += new DataGridViewCellEventHandler(this.dgvSourceTargetPaires_CellValueChanged);
             this.btnAdd.Click += new EventHandler(this.btnAdd_Click);
             this.btnDelete.Click += new EventHandler(this.btnDelete_Click);
@@ -1400,7 +1395,7 @@ namespace SOLTERO {
             this.ckSSL.CheckedChanged += new EventHandler(this.ckSSL_CheckedChanged);
             this.textEmailID.TextChanged += new EventHandler(this.textEmailID_TextChanged);
             this.textPassword.TextChanged += new EventHandler(this.textPassword_TextChanged);
-            this.textRecipientEmail.TextChanged += new EventHandler(this.textEmail_TextChanged);
+            this.textRecipientEmail.TextChanged += new EventHandler(this.textRecipientEmail_TextChanged);
             this.btnTest.Click += new EventHandler(this.btnTest_Click);
             this.numMaxTaskNum.ValueChanged += new EventHandler(this.numMaxTaskNum_ValueChanged);
             this.numMaxSTPairs.ValueChanged += new EventHandler(this.numMaxSTPairs_ValueChanged);
@@ -1430,7 +1425,7 @@ namespace SOLTERO {
             // Form.
             this.ClientSize = new Size(900, 620);
             this.Controls.Add(this.tabControl1);
-            this.Controls.Add(this.statusStrip1);
+            this.Controls.Add(this.statusStripMain);
             this.KeyPreview = true;
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Product Console";

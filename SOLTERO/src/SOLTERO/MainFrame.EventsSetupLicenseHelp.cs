@@ -181,7 +181,7 @@ namespace SOLTERO
         {
             String defaltPath = Helpers.GetFolder(textScriptRootPath.Text);
             if (defaltPath.Length > 0)
-                folderBrowserDialog1.SelectedPath = defaltPath;
+                folderBrowserDlg.SelectedPath = defaltPath;
 
             String path = GetPath();
             if (path.Length > 0)
@@ -212,7 +212,7 @@ namespace SOLTERO
         {
             String defaltPath = Helpers.GetFolder(textEventLogPath.Text);
             if (defaltPath.Length > 0)
-                folderBrowserDialog1.SelectedPath = defaltPath;
+                folderBrowserDlg.SelectedPath = defaltPath;
 
             String path = GetPath();
             if (path.Length > 0)
@@ -304,7 +304,7 @@ namespace SOLTERO
                 configFileMgr.SetEventLogEncriptSettings(GalvevoConstants.strPassword, textPassword.Text);
         }
 
-        private void textEmail_TextChanged(object sender, EventArgs e)
+        private void textRecipientEmail_TextChanged(object sender, EventArgs e)
         {
             if (bSetupPageInit)
                 configFileMgr.SetEventLogSettings(GalvevoConstants.strRecipientEmail, textRecipientEmail.Text);
@@ -332,7 +332,7 @@ namespace SOLTERO
         {
             String defaltPath = Helpers.GetFolder(textCacheLocation.Text);
             if (defaltPath.Length > 0)
-                folderBrowserDialog1.SelectedPath = defaltPath;
+                folderBrowserDlg.SelectedPath = defaltPath;
 
             String path = GetPath();
             if (path.Length > 0)
@@ -366,8 +366,7 @@ namespace SOLTERO
             if (!Helpers.HasAdministrativeRight())
             {
                 String strAppName = OEMConstants.VERS_PRODUCTNAME_SHORT_STR;
-                String msg = String.Format(CppWraper.RcmgrGetstring("GUI", "STR_GUI_ADMINISTRATOR_PRIVILEGE_SETUP"), strAppName, strAppName);
-                MessageBox.Show(msg, strAppName);
+                MessageBox.Show(String.Format(CppWraper.RcmgrGetstring("GUI", "STR_GUI_ADMINISTRATOR_PRIVILEGE_SETUP"), strAppName, strAppName), strAppName);
                 return;
             }
 
@@ -395,8 +394,7 @@ namespace SOLTERO
             if (!Helpers.HasAdministrativeRight())
             {
                 String strAppName = OEMConstants.VERS_PRODUCTNAME_SHORT_STR;
-                String msg = String.Format(CppWraper.RcmgrGetstring("GUI", "STR_GUI_ADMINISTRATOR_PRIVILEGE_SETUP"), strAppName, strAppName);
-                MessageBox.Show(msg, strAppName);
+                MessageBox.Show(String.Format(CppWraper.RcmgrGetstring("GUI", "STR_GUI_ADMINISTRATOR_PRIVILEGE_SETUP"), strAppName, strAppName), strAppName);
                 return;
             }
 
@@ -520,8 +518,7 @@ namespace SOLTERO
 
         private void btnAbout_Click(object sender, EventArgs e)
         {
-            About about = new About();
-            about.ShowDialog();
+            new About().ShowDialog();
         }
         #endregion
 
@@ -663,11 +660,9 @@ namespace SOLTERO
                     return;
                 }
 
-                LoadDataCallback d = new LoadDataCallback(InsertEventData);
-                this.Invoke(d);
+                this.Invoke(new LoadDataCallback(InsertEventData));
 
-                LoadDataCallback d1 = new LoadDataCallback(SetFocuse);
-                this.Invoke(d1);
+                this.Invoke(new LoadDataCallback(SetFocuse));
             }
             catch (Exception ex)
             {
@@ -859,8 +854,8 @@ namespace SOLTERO
 
                 // With the debug levels hidden, a stored level below 2 is raised to 2 so the combo
                 // shows a level that is still in its list.
-                if (logLevel < 2u)
-                    logLevel = 2u;
+                if (logLevel < (uint)elog_serverity_t.ELOG_INFO)
+                    logLevel = (uint)elog_serverity_t.ELOG_INFO;
             }
             cbLogLevel.Text = Helpers.GetServerityString(logLevel);
             textSMTPServer.Text = configFileMgr.GetEventLogSettings(GalvevoConstants.strSMTPServer, defaultData.SMTPServer);

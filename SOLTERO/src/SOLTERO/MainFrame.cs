@@ -123,18 +123,18 @@ namespace SOLTERO
     private TabPage tabSetup;
     private TabPage tabLicense;
     private TabPage tabHelp;
-    private ToolStrip toolStrip1;
+    private ToolStrip toolStripCommand;
     private ToolStripButton tsbCommand_Open;
     private ToolStripButton tsbCommand_New;
     private ToolStripButton tsbCommand_Save;
     private ToolStripButton tsbCommand_SaveAs;
     private ToolStripButton tsbCommand_Execute;
-    private Label label1;
+    private Label labOperationName;
     private TreeView tvScript;
     private Label labLogLevel;
     private Label labReplayLog;
     private Label labLogPath;
-    private Label label2;
+    private Label labOperationType;
     private ComboBox cbOperationType;
     private TextBox textOperationName;
     private ComboBox cbCommandLogLevel;
@@ -144,8 +144,8 @@ namespace SOLTERO
     private TextBox textTransactionLogPath;
     private CheckBox ckbCheckSize;
     private DataGridView dgvSourceTargetPaires;
-    private FolderBrowserDialog folderBrowserDialog1;
-    private ImageList imageList1;
+    private FolderBrowserDialog folderBrowserDlg;
+    private ImageList imageListScript;
     private OpenFileDialog openFileDlg;
     private ContextMenuStrip cmsFolder;
     private ContextMenuStrip cmsScript;
@@ -156,19 +156,19 @@ namespace SOLTERO
     private ToolStripButton toolStripButton7;
     private RichTextBox richTextDetail;
     private ListViewEx lvOperation;
-    private ColumnHeader columnHeader1;
-    private ColumnHeader columnHeader2;
-    private ColumnHeader columnHeader3;
-    private ColumnHeader columnHeader4;
-    private ColumnHeader columnHeader5;
-    private ColumnHeader columnHeader6;
-    private ColumnHeader columnHeader7;
-    private ColumnHeader columnHeader8;
+    private ColumnHeader colHOpTaskID;
+    private ColumnHeader colHOpName;
+    private ColumnHeader colHOpType;
+    private ColumnHeader colHOpStartTime;
+    private ColumnHeader colHOpEndTime;
+    private ColumnHeader colHOpUser;
+    private ColumnHeader colHOpStatus;
+    private ColumnHeader colHOpCancel;
     private Timer timerOperation;
-    private GroupBox groupBox2;
-    private Label label6;
-    private Label label5;
-    private Label label4;
+    private GroupBox groupEventFilter;
+    private Label lblFilterLevel;
+    private Label lblFilterComponents;
+    private Label lblFilterTaskID;
     private ComboBox cbDebugLevel;
     private CheckBoxComboBox cbComponents;
     private CheckBoxComboBox cbTaskID;
@@ -176,28 +176,28 @@ namespace SOLTERO
     private RichTextBox richTextEventDetail;
     private ListView lvEventList;
     private Label label8;
-    private Label label7;
+    private Label lblEvents;
     private ColumnHeader colHTaskID;
-    private ColumnHeader columnHeader10;
-    private ColumnHeader columnHeader12;
-    private ColumnHeader columnHeader13;
+    private ColumnHeader colHComponent;
+    private ColumnHeader colHLevel;
+    private ColumnHeader colHEnterTime;
     private GroupBox groupEventMonitor;
-    private Label label12;
-    private Label label11;
-    private Label label10;
+    private Label lblEventLogLevel;
+    private Label lblEventLogSize;
+    private Label lblEventLogPath;
     private TextBox textRecipientEmail;
     private ComboBox cbLogLevel;
     private Button btnEventLogPath;
     private TextBox textEventLogPath;
-    private GroupBox groupBox5;
-    private TextBox textBox11;
+    private GroupBox groupSendLogs;
+    private TextBox textSendLogsHelp;
     private Button btnSend;
     private TextBox textReferenceNum;
-    private ColumnHeader columnHeader14;
+    private ColumnHeader colHMessage;
     private Button btnAdd;
     private Button btnDelete;
     private OpenFileDialog fileBrowserDialog;
-    private GroupBox groupBox3;
+    private GroupBox groupCommandButtons;
     private Button btnNew;
     private Button btnSave;
     private Button btnSaveAs;
@@ -216,52 +216,52 @@ namespace SOLTERO
     private GroupBox groupSOLTERO;
     private Button btnScriptRootBrowser;
     private TextBox textScriptRootPath;
-    private Label label3;
-    private Label label14;
-    private Label label9;
-    private Label label16;
-    private Label label15;
-    private Label label17;
+    private Label lblScriptRootPath;
+    private Label lblFrontInterval;
+    private Label lblBackInterval;
+    private Label lblMaxSTPairs;
+    private Label lblMaxTaskNum;
+    private Label lblMaxPathLength;
     private Button btnSaveSetup;
     private GroupBox groupDataTransport;
     private CheckBox ckAutoCheckLicense;
     private CheckBox ckAutoCheckSoftware;
-    private StatusStrip statusStrip1;
+    private StatusStrip statusStripMain;
     private ToolStripStatusLabel tssMessage;
     private Panel panelLicenseInformation;
     private Panel panelContract;
-    private Label label19;
+    private Label lblLicenseStatus;
     private Panel panelWebLink;
     private Label labelLicenseWarning;
-    private Label label22;
+    private Label lblLicenseKey;
     private Label lblExpirationDate;
     private Panel pnlSplit;
-    private Label label24;
-    private Label label25;
-    private Label label26;
+    private Label lblKeyDash1;
+    private Label lblKeyDash2;
+    private Label lblKeyDash3;
     private TextBox txtSplit4;
     private TextBox txtSplit3;
     private TextBox txtSplit2;
     private TextBox txtSplit1;
-    private Label label27;
+    private Label lblActivateAdminNote;
     private ToolTip tp;
     private GroupBox grpWebLink;
     private Button btnLogonAcctHelp;
     private LinkLabel lklblLogonMyAcct;
     private Label label29;
-    private Label label28;
-    private Label label23;
+    private Label lblAccountInfo;
+    private Label lblLicenseKeyHint;
     private NumericUpDown numMaxSTPairs;
     private NumericUpDown numMaxTaskNum;
     private NumericUpDown numMaxPathLength;
     private NumericUpDown numBackInterval;
     private NumericUpDown numEvenyLogSize;
     private NumericUpDown numFrontInterval;
-    private GroupBox groupBox1;
-    private Label label13;
-    private Label label21;
+    private GroupBox groupEmail;
+    private Label lblSMTPServer;
+    private Label lblSMTPPort;
     private TextBox textSMTPServer;
-    private Label label18;
+    private Label lblRecipientEmail;
     private Button btnReset;
     private NumericUpDown numSMTPPort;
     private Button btnCancel;
@@ -287,10 +287,10 @@ namespace SOLTERO
     private Label label20;
     private CheckBox ckbRestoreACL;
     private ToolTip tipPause;
-    private ColumnHeader columnHeader9;
+    private ColumnHeader colHOpResume;
     private Button btnCacheLocation;
     private TextBox textCacheLocation;
-    private Label label31;
+    private Label lblCacheLocation;
 
     #endregion
 
@@ -339,7 +339,7 @@ namespace SOLTERO
       SetupPageInit();
     }
 
-    private void MainFrame_Load(object sender, EventArgs e)
+    private void MainFrame_Shown(object sender, EventArgs e)
     {
       LoadOperationData();
       LoadEventData();
@@ -643,10 +643,10 @@ namespace SOLTERO
     private string GetPath()
     {
       string path = "";
-      DialogResult result = this.folderBrowserDialog1.ShowDialog();
+      DialogResult result = this.folderBrowserDlg.ShowDialog();
       if (result == DialogResult.OK)
       {
-        path = folderBrowserDialog1.SelectedPath;
+        path = folderBrowserDlg.SelectedPath;
       }
       return path;
     }
@@ -696,7 +696,7 @@ namespace SOLTERO
     private void tssMessage_Click(object sender, EventArgs e)
     {
       // The license tab is at 4 when the Command tab is present and at 3 when it has been removed.
-      int tabIndex = 4;
+      int tabIndex = (int)TabOrder.TO_LICENSE;
       if (!this.tabControl1.Controls.Contains(this.tabCommand))
       {
         tabIndex--;
@@ -712,8 +712,7 @@ namespace SOLTERO
 
     private void MainFrame_KeyUp(object sender, KeyEventArgs e)
     {
-      Keys key = e.KeyCode;
-      switch (key)
+      switch (e.KeyCode)
       {
         case Keys.F5:
           {
@@ -730,8 +729,7 @@ namespace SOLTERO
         string op_LVWColumeWidth = (string)key.GetValue("operationListColumeWidth", "");
         if (op_LVWColumeWidth.Length > 0)
         {
-          char[] chs = { ',' };
-          string[] widths = op_LVWColumeWidth.Split(chs);
+          string[] widths = op_LVWColumeWidth.Split(',');
           // The saved string ends with a comma, so Split leaves an empty last element; subtracting
           // one drops it. The count is capped so that a saved list longer than the current columns
           // cannot index past them.
@@ -744,8 +742,7 @@ namespace SOLTERO
         string event_LVWColumeWidth = (string)key.GetValue("eventListColumeWidth", "");
         if (event_LVWColumeWidth.Length > 0)
         {
-          char[] chs = { ',' };
-          string[] widths = event_LVWColumeWidth.Split(chs);
+          string[] widths = event_LVWColumeWidth.Split(',');
           int len = widths.Length - 1;
           if (len > this.lvEventList.Columns.Count) len = this.lvEventList.Columns.Count;
           for (int i = 0; i < len; i++)
@@ -754,7 +751,7 @@ namespace SOLTERO
 
         // The value is read as an int because SaveState writes it with Convert.ToInt32; a value of
         // another registry type makes the cast throw, and the catch below logs it.
-        int bShowCancelConfirmDlg = (int)key.GetValue("ShowCancelConfirmDlg", 1);
+        int bShowCancelConfirmDlg = (int)key.GetValue("ShowCancelConfirmDlg", (int)CkShowConfirmationDlg.CKFLAG_TRUE);
         ckShowCancelConfirmDlg.Checked = (bShowCancelConfirmDlg == (int)CkShowConfirmationDlg.CKFLAG_TRUE);
       }
       catch (Exception e)

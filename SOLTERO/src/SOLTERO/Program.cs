@@ -67,8 +67,7 @@ namespace SOLTERO
             }
             catch (Exception err)
             {
-                String message = err.Message;
-                MessageBox.Show(message);
+                MessageBox.Show(err.Message);
             }
             finally
             {
