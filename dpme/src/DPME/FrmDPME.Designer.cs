@@ -18,7 +18,7 @@ namespace DPME
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FrmDPME));
-            this.label1 = new System.Windows.Forms.Label();
+            this.lblProtectedServers = new System.Windows.Forms.Label();
             this.cboProtectedServers = new System.Windows.Forms.ComboBox();
             this.btnBEMToServer = new System.Windows.Forms.Button();
             this.fbDailog = new System.Windows.Forms.FolderBrowserDialog();
@@ -27,7 +27,7 @@ namespace DPME
             this.grpMain = new System.Windows.Forms.GroupBox();
             this.scMain = new System.Windows.Forms.SplitContainer();
             this.scDataSource = new System.Windows.Forms.SplitContainer();
-            this.label3 = new System.Windows.Forms.Label();
+            this.lblDataSources = new System.Windows.Forms.Label();
             this.lstBoxDataSource = new System.Windows.Forms.ListBox();
             this.lstBoxVersions = new System.Windows.Forms.ListBox();
             this.lblVersions = new System.Windows.Forms.Label();
@@ -41,7 +41,7 @@ namespace DPME
             this.colSourcePath = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.colTargetPath = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.btnDelete = new System.Windows.Forms.Button();
-            this.label2 = new System.Windows.Forms.Label();
+            this.lblDpmServer = new System.Windows.Forms.Label();
             this.btnConnection = new System.Windows.Forms.Button();
             this.txtDMPServer = new System.Windows.Forms.TextBox();
             this.panelMain.SuspendLayout();
@@ -62,14 +62,14 @@ namespace DPME
             ((System.ComponentModel.ISupportInitialize)(this.dgPaths)).BeginInit();
             this.SuspendLayout();
             // 
-            // label1
+            // lblProtectedServers
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(379, 17);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(95, 13);
-            this.label1.TabIndex = 4;
-            this.label1.Text = "Protected Servers:";
+            this.lblProtectedServers.AutoSize = true;
+            this.lblProtectedServers.Location = new System.Drawing.Point(379, 17);
+            this.lblProtectedServers.Name = "lblProtectedServers";
+            this.lblProtectedServers.Size = new System.Drawing.Size(95, 13);
+            this.lblProtectedServers.TabIndex = 4;
+            this.lblProtectedServers.Text = "Protected Servers:";
             // 
             // cboProtectedServers
             // 
@@ -104,10 +104,10 @@ namespace DPME
             this.panelMain.Controls.Add(this.ckShowRestoreConfirmDlg);
             this.panelMain.Controls.Add(this.grpMain);
             this.panelMain.Controls.Add(this.btnDelete);
-            this.panelMain.Controls.Add(this.label2);
+            this.panelMain.Controls.Add(this.lblDpmServer);
             this.panelMain.Controls.Add(this.cboProtectedServers);
             this.panelMain.Controls.Add(this.btnConnection);
-            this.panelMain.Controls.Add(this.label1);
+            this.panelMain.Controls.Add(this.lblProtectedServers);
             this.panelMain.Controls.Add(this.txtDMPServer);
             this.panelMain.Controls.Add(this.btnBEMToServer);
             this.panelMain.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -172,7 +172,7 @@ namespace DPME
             // 
             // scDataSource.Panel1
             // 
-            this.scDataSource.Panel1.Controls.Add(this.label3);
+            this.scDataSource.Panel1.Controls.Add(this.lblDataSources);
             this.scDataSource.Panel1.Controls.Add(this.lstBoxDataSource);
             this.scDataSource.Panel1MinSize = 0;
             // 
@@ -187,14 +187,14 @@ namespace DPME
             this.scDataSource.TabStop = false;
             this.scDataSource.SplitterMoved += new System.Windows.Forms.SplitterEventHandler(this.scDataSource_SplitterMoved);
             // 
-            // label3
+            // lblDataSources
             // 
-            this.label3.AutoSize = true;
-            this.label3.Location = new System.Drawing.Point(6, 3);
-            this.label3.Name = "label3";
-            this.label3.Size = new System.Drawing.Size(72, 13);
-            this.label3.TabIndex = 22;
-            this.label3.Text = "Data Sources";
+            this.lblDataSources.AutoSize = true;
+            this.lblDataSources.Location = new System.Drawing.Point(6, 3);
+            this.lblDataSources.Name = "lblDataSources";
+            this.lblDataSources.Size = new System.Drawing.Size(72, 13);
+            this.lblDataSources.TabIndex = 22;
+            this.lblDataSources.Text = "Data Sources";
             // 
             // lstBoxDataSource
             // 
@@ -370,14 +370,14 @@ namespace DPME
             this.btnDelete.UseVisualStyleBackColor = true;
             this.btnDelete.Click += new System.EventHandler(this.btnDelete_Click);
             // 
-            // label2
+            // lblDpmServer
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(20, 12);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(68, 13);
-            this.label2.TabIndex = 10;
-            this.label2.Text = "DPM Server:";
+            this.lblDpmServer.AutoSize = true;
+            this.lblDpmServer.Location = new System.Drawing.Point(20, 12);
+            this.lblDpmServer.Name = "lblDpmServer";
+            this.lblDpmServer.Size = new System.Drawing.Size(68, 13);
+            this.lblDpmServer.TabIndex = 10;
+            this.lblDpmServer.Text = "DPM Server:";
             // 
             // btnConnection
             // 
@@ -434,18 +434,18 @@ namespace DPME
 
         #endregion
 
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label lblProtectedServers;
         private System.Windows.Forms.ComboBox cboProtectedServers;
         private System.Windows.Forms.Button btnBEMToServer;
         private System.Windows.Forms.FolderBrowserDialog fbDailog;
         private System.Windows.Forms.Panel panelMain;
         private System.Windows.Forms.SplitContainer scMain;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label lblDpmServer;
         private System.Windows.Forms.Button btnConnection;
         private System.Windows.Forms.TextBox txtDMPServer;
         private System.Windows.Forms.SplitContainer scDataSource;
         private System.Windows.Forms.SplitContainer scDataObject_STPath;
-        private System.Windows.Forms.Label label3;
+        private System.Windows.Forms.Label lblDataSources;
         private System.Windows.Forms.ListBox lstBoxDataSource;
         private System.Windows.Forms.ListBox lstBoxVersions;
         private System.Windows.Forms.Label lblVersions;

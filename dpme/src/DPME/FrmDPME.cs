@@ -254,8 +254,7 @@ namespace DPME
             StringFormat strformat = new StringFormat();
             strformat.Alignment = StringAlignment.Near;
 
-            Rectangle rect = e.Bounds;
-            Rectangle next = new Rectangle(rect.X + 30, e.Bounds.Y, e.Bounds.Width - 10, e.Bounds.Height);
+            Rectangle next = new Rectangle(e.Bounds.X + 30, e.Bounds.Y, e.Bounds.Width - 10, e.Bounds.Height);
             // fileIcon records which icon `icon` currently holds, so the icon is reloaded only
             // when the kind changes. Parent entries always use the ".mydocs" icon.
             if (fileIcon != ".mydocs")
@@ -350,8 +349,7 @@ namespace DPME
             e.DrawBackground();
             StringFormat strformat = new StringFormat();
             strformat.Alignment = StringAlignment.Near;
-            Rectangle rect = e.Bounds;
-            Rectangle next = new Rectangle(rect.X + 30, e.Bounds.Y, e.Bounds.Width - 10, e.Bounds.Height);
+            Rectangle next = new Rectangle(e.Bounds.X + 30, e.Bounds.Y, e.Bounds.Width - 10, e.Bounds.Height);
             string name = ((DpmcFileInfo)lstChildFiles.Items[e.Index]).name;
             
             if (e.Index != -1)
@@ -473,35 +471,34 @@ namespace DPME
                             bFull = true;
                         }
                         string shortName = fileInfo.name;
-                        int pointIndex = shortName.IndexOf("\\");
-                        if (pointIndex == -1)
+                        int backslashPos = shortName.IndexOf("\\");
+                        if (backslashPos == -1)
                         {
                             continue;
                         }
-                        shortName = shortName.Substring(pointIndex + 1);
+                        shortName = shortName.Substring(backslashPos + 1);
                         if (!bFull)
                         {
-                            pointIndex = shortName.IndexOf("\\");
-                            if (-1 == pointIndex)
+                            backslashPos = shortName.IndexOf("\\");
+                            if (-1 == backslashPos)
                             {
                                 continue;
                             }
-                            shortName = shortName.Substring(pointIndex + 1);
+                            shortName = shortName.Substring(backslashPos + 1);
                         }
-                        pointIndex = shortName.IndexOf("\\");
-                        if (pointIndex == -1)
+                        backslashPos = shortName.IndexOf("\\");
+                        if (backslashPos == -1)
                         {
                             continue;
                         }
-                        string token = shortName.Substring(0, 1);
-                        shortName = token + ":" + shortName.Substring(pointIndex);
+                        shortName = shortName.Substring(0, 1) + ":" + shortName.Substring(backslashPos);
                         shortName = shortName.Replace("\\\\", "\\");
 
                         string[] row = new string[] { fileInfo.name, shortName};
-                        int indexInBlank = dgPaths.Rows.Add(row);
+                        int newRowIndex = dgPaths.Rows.Add(row);
                         // Tag keeps the source path relative to the mount root.
                         // InitCommandParameters prefixes the root path when building pairs.
-                        dgPaths.Rows[indexInBlank].Tag = fileInfo.path;
+                        dgPaths.Rows[newRowIndex].Tag = fileInfo.path;
 
                     }
                     btnBEMToServer.Enabled = true;
@@ -557,7 +554,7 @@ namespace DPME
                 DialogResult result = fbDailog.ShowDialog();
                 if (DialogResult.OK == result)
                 {
-                    dgPaths.SelectedRows[0].Cells[1].Value = (string)fbDailog.SelectedPath + "\\" + System.IO.Path.GetFileName((string)dgPaths.SelectedRows[0].Cells[1].Value);
+                    dgPaths.SelectedRows[0].Cells[1].Value = fbDailog.SelectedPath + "\\" + System.IO.Path.GetFileName((string)dgPaths.SelectedRows[0].Cells[1].Value);
                 }
             }
         }
@@ -655,8 +652,7 @@ namespace DPME
                     }
                     else
                     {
-                        string strError = string.Format("Command Execution Failed. \n Error: {0}", output);
-                        MessageBox.Show(strError, "Execution Status");
+                        MessageBox.Show(string.Format("Command Execution Failed. \n Error: {0}", output), "Execution Status");
                     }
                 }
             }
@@ -702,12 +698,11 @@ namespace DPME
             scDataObject_STPath.SplitterDistance = (int)key.GetValue("scObjectSTPathSplitterDistance", 120);
             scObject.SplitterDistance = (int)key.GetValue("scObjectSplitterDistance", 195);
             // The checkbox is stored as 1 or 0, and a missing value means checked.
-            ckShowRestoreConfirmDlg.Checked = (1 == (int)key.GetValue("ShowRestoreConfirmDlg", 1)) ? true : false;
+            ckShowRestoreConfirmDlg.Checked = ((int)CkShowConfirmationDlg.CKFLAG_TRUE == (int)key.GetValue("ShowRestoreConfirmDlg", (int)CkShowConfirmationDlg.CKFLAG_TRUE)) ? true : false;
             string pathListColWidth = (string)key.GetValue("pathListColumeWidth", "");
             if (pathListColWidth.Length>0)
             {
-                char[] splitChar = {','};
-                string[] colWidth = pathListColWidth.Split(splitChar);
+                string[] colWidth = pathListColWidth.Split(',');
                 // SaveState writes every width followed by a comma, so Split gives one empty
                 // element at the end, and Length - 1 is the number of stored widths. For example
                 // "255,255," becomes { "255", "255", "" }, which is 2 widths. The count is capped
@@ -730,7 +725,7 @@ namespace DPME
             key.SetValue("scSourceSplitterDistance", scDataSource.SplitterDistance);
             key.SetValue("scObjectSTPathSplitterDistance", scDataObject_STPath.SplitterDistance);
             key.SetValue("scObjectSplitterDistance", scObject.SplitterDistance);
-            key.SetValue("ShowRestoreConfirmDlg", ckShowRestoreConfirmDlg.Checked? 1:0);
+            key.SetValue("ShowRestoreConfirmDlg", ckShowRestoreConfirmDlg.Checked? (int)CkShowConfirmationDlg.CKFLAG_TRUE:0);
             string pathListColWidth = "";
             foreach (DataGridViewColumn column in dgPaths.Columns)
             {
@@ -826,8 +821,8 @@ namespace DPME
                     if (fileInfo.name != "..")
                     {
                         string[] row = new string[] { fileInfo.name, path + fileInfo.name };
-                        int indexInBlank = dgPaths.Rows.Add(row);
-                        dgPaths.Rows[indexInBlank].Tag = fileInfo.path;
+                        int newRowIndex = dgPaths.Rows.Add(row);
+                        dgPaths.Rows[newRowIndex].Tag = fileInfo.path;
                     }
                 }
                 return true;
@@ -859,9 +854,8 @@ namespace DPME
             if (ResultCode.DPMC_RC_NO_ERR == result)
             {
                 List<DpmcFileInfo> fileInfoList = new List<DpmcFileInfo>();
-                string beamPath = string.Empty;
                 IntPtr pos = IntPtr.Zero;
-                result = CppWraper.DmpcFileGetRootChildren(mp_handle, beamPath, ref fileInfoList, ref pos, false, (DpmcDsType.DPMC_DS_TYPE_FS != dsType));
+                result = CppWraper.DmpcFileGetRootChildren(mp_handle, string.Empty, ref fileInfoList, ref pos, false, (DpmcDsType.DPMC_DS_TYPE_FS != dsType));
                 if (ResultCode.DPMC_RC_NO_ERR == result)
                 {
                     foreach (DpmcFileInfo fileInfo in fileInfoList)

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace GALVEVO
 {
     /// <summary>
-    /// Values of the kept "show cancel confirm dialog box" choice.
+    /// Values of the kept "show cancel/restore confirm dialog box" choices.
     /// </summary>
     public enum CkShowConfirmationDlg
     {

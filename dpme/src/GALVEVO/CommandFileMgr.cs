@@ -115,12 +115,9 @@ namespace GALVEVO
             {
                 XmlElement pairElement = xmlFile.CreateElement("SourceTargetPair");
                 sourceTargetPaires.AppendChild(pairElement);
-                XmlElement sourceElement = xmlFile.CreateElement("Source");
-                pairElement.AppendChild(sourceElement);
-                XmlElement targetElement = xmlFile.CreateElement("Target");
-                pairElement.AppendChild(targetElement);
-                XmlElement isFileElement = xmlFile.CreateElement("IsFile");
-                pairElement.AppendChild(isFileElement);
+                pairElement.AppendChild(xmlFile.CreateElement("Source"));
+                pairElement.AppendChild(xmlFile.CreateElement("Target"));
+                pairElement.AppendChild(xmlFile.CreateElement("IsFile"));
             }
             sourceTargetPairList = sourceTargetPaires.GetElementsByTagName("SourceTargetPair");
 
@@ -174,8 +171,7 @@ namespace GALVEVO
                     if (xmlFileName.Length == 0)
                         return "";
 
-                    int index = xmlFileName.LastIndexOf("\\");
-                    initialDirectory = xmlFileName.Substring(0, index);
+                    initialDirectory = xmlFileName.Substring(0, xmlFileName.LastIndexOf("\\"));
                     // Forces the write even when nothing was edited since the last save.
                     Changed = true;
                     return SaveXml(xmlFileName);
@@ -226,8 +222,7 @@ namespace GALVEVO
 
         private String SaveXml(String xmlFileName)
         {
-            String file = GetOperationName(xmlFileName);
-            SetParameterNoDirty("OperationName", file);
+            SetParameterNoDirty("OperationName", GetOperationName(xmlFileName));
             SaveXml();
             Changed = false;
             return xmlFileName;

@@ -213,18 +213,18 @@ namespace GALVEVO
             // one.
             while (item != IntPtr.Zero && index < getCount)
             {
-                IntPtr tmp = Marshal.ReadIntPtr(item);
+                IntPtr recordPtr = Marshal.ReadIntPtr(item);
                 // The walk moves on before a null entry is passed over.
                 item = item + Marshal.SizeOf(typeof(IntPtr));
                 index++;
-                if (tmp == IntPtr.Zero)
+                if (recordPtr == IntPtr.Zero)
                 {
                     continue;
                 }
                 OperationData data = new OperationData();
                 // PtrToStructure into an existing instance requires OperationData to be a class
                 // with a fixed layout that matches the native record.
-                Marshal.PtrToStructure(tmp, data);
+                Marshal.PtrToStructure(recordPtr, data);
 
                 list.Add(data);
             }
@@ -282,16 +282,16 @@ namespace GALVEVO
             int index = 0;
             while (item != IntPtr.Zero && index < getCount)
             {
-                IntPtr tmp = Marshal.ReadIntPtr(item);
+                IntPtr recordPtr = Marshal.ReadIntPtr(item);
                 // The walk moves on before a null entry is passed over.
                 item = item + Marshal.SizeOf(typeof(IntPtr));
                 index++;
-                if (tmp == IntPtr.Zero)
+                if (recordPtr == IntPtr.Zero)
                 {
                     continue;
                 }
                 EventData data = new EventData();
-                Marshal.PtrToStructure(tmp, data);
+                Marshal.PtrToStructure(recordPtr, data);
 
                 list.Add(data);
             }
@@ -439,10 +439,10 @@ namespace GALVEVO
             try
             {
                 // The fixed pipe ID that the request is sent to.
-                string jobId = "dorritec_dt.dtmgr";                
+                string pipeId = "dorritec_dt.dtmgr";                
 
                 IntPtr pResult = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(int)));
-                IntPtr resultPtr = UtilNpipeClient((jobId + "\0").ToCharArray(), (taskString + "\0").ToCharArray(), pResult);
+                IntPtr resultPtr = UtilNpipeClient((pipeId + "\0").ToCharArray(), (taskString + "\0").ToCharArray(), pResult);
 
                 sResponse = Marshal.PtrToStringAuto(resultPtr);
                 result = Marshal.ReadInt32(pResult);
@@ -593,9 +593,7 @@ namespace GALVEVO
         /// </summary>
         public static List<PropertyItem> GetPropertyList()
         {
-            List<PropertyItem> list = new List<PropertyItem>();
-
-            return list;
+            return new List<PropertyItem>();
         }
 
 
@@ -823,33 +821,33 @@ namespace GALVEVO
         /// Same pattern as DpmcGetMachineList, for the data sources of one machine. It appends to
         /// the list and frees the native list after copying.
         /// </summary>
-        public static ResultCode DpmcGetDsList(IntPtr dpmc_handle, int MachineHandle, ref List<DataSourceRefhandleName> machine_list)
+        public static ResultCode DpmcGetDsList(IntPtr dpmc_handle, int MachineHandle, ref List<DataSourceRefhandleName> ds_list)
         {
             ResultCode rc = ResultCode.DPMC_RC_NO_ERR;
 
             try
             {
                 IntPtr pCount = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(Int16)));
-                IntPtr pmachines = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(IntPtr)));
+                IntPtr pdslist = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(IntPtr)));
 
-                rc = dpmc_get_ds_list(dpmc_handle, MachineHandle, pCount, pmachines);
+                rc = dpmc_get_ds_list(dpmc_handle, MachineHandle, pCount, pdslist);
                 if (rc == ResultCode.DPMC_RC_NO_ERR)
                 {
                     int nCount = Marshal.ReadInt16(pCount);
-                    IntPtr item = Marshal.ReadIntPtr(pmachines);
+                    IntPtr item = Marshal.ReadIntPtr(pdslist);
                     for (int i = 0; i < nCount; i++)
                     {
                         DataSourceRefhandleName info = new DataSourceRefhandleName();
                         Marshal.PtrToStructure(item, info);
-                        machine_list.Add(info);
+                        ds_list.Add(info);
                         // The stride depends on DataSourceRefhandleName matching the native
                         // layout.
                         item = item + Marshal.SizeOf(typeof(DataSourceRefhandleName));
                     }
-                    dpmc_clean_ds_list(Marshal.ReadIntPtr(pmachines));
+                    dpmc_clean_ds_list(Marshal.ReadIntPtr(pdslist));
                 }
                 Marshal.FreeCoTaskMem(pCount);
-                Marshal.FreeCoTaskMem(pmachines);
+                Marshal.FreeCoTaskMem(pdslist);
             }
             catch (Exception ex)
             {
@@ -1149,10 +1147,10 @@ namespace GALVEVO
             ResultCode rc = ResultCode.DPMC_RC_NO_ERR;
             try
             {
-                string dtcmd = Helpers.ExecutablePath + "\\dtprog.exe";
+                string dtprogPath = Helpers.ExecutablePath + "\\dtprog.exe";
                 // isNoRecovery is passed as is_post_restore, 1 or 0. dtprog.exe from the
                 // executable folder is handed to the native side.
-                rc = dpmc_restore((rootPath + "\0").ToCharArray(), (taskInfoXml + "\0").ToCharArray(), (dtcmd + "\0").ToCharArray(), isNoRecovery ? 1 : 0);
+                rc = dpmc_restore((rootPath + "\0").ToCharArray(), (taskInfoXml + "\0").ToCharArray(), (dtprogPath + "\0").ToCharArray(), isNoRecovery ? 1 : 0);
             }
             catch (Exception ex)
             {

@@ -146,9 +146,9 @@ namespace GALVEVO
 		{
 			try 
 			{
-				XmlNodeList sectionName = xmlFile.GetElementsByTagName(elementName); ;
+				XmlNodeList sections = xmlFile.GetElementsByTagName(elementName); ;
 
-				foreach (XmlNode node in sectionName) 
+				foreach (XmlNode node in sections) 
 				{
 					if(node.LocalName == elementName)
 					{

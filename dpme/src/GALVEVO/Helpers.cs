@@ -97,24 +97,24 @@ namespace GALVEVO
             if (path == null)
                 return "";
 
-            String mystring = path;
-            while (mystring.Length > 0)
+            String folder = path;
+            while (folder.Length > 0)
             {
-                if (Directory.Exists(mystring))
+                if (Directory.Exists(folder))
                 {
-                    return mystring;
+                    return folder;
                 }
-                int index = mystring.LastIndexOf('\\');
+                int index = folder.LastIndexOf('\\');
                 if (index > 0)
                 {
-                    mystring = mystring.Substring(0, index);
+                    folder = folder.Substring(0, index);
                 }
                 else
                 {
-                    return mystring;
+                    return folder;
                 }
             }
-            return mystring;
+            return folder;
         }
 
         /// <summary>
